@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class ISnowBallInput : MonoBehaviour
+{
+    private Vector3 direction;
+
+    public Vector3 Direction
+    {
+        get { return direction; }
+        // Longer vectors are clamped to length 1; shorter ones keep their length, so strength
+        // stays proportional.
+        protected set
+        {
+            direction = value;
+            if (direction.magnitude > 1f)
+                direction = direction.normalized;
+        }
+    }
+}
