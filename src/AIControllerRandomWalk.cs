@@ -6,7 +6,7 @@ using HyperCasual.Gameplay.SnowballThrow;
 /// <summary>
 /// Not a MonoBehaviour: the owner must call Init first, then Update every frame.
 /// </summary>
-public class AIControllerRandomWalk
+public class AIControllerRandomWalk : AIController
 {
     // AI behavior verification interval (seconds)
     public float UpdateIntervalTime { get; set; } = 2f;

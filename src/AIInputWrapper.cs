@@ -1,5 +1,6 @@
 using UnityEngine;
 using HyperCasual;
+using HyperCasual.Gameplay.SnowballThrow;
 
 /// <summary>
 /// SnowBallInputを継承しつつ
@@ -13,7 +14,8 @@ public class AIInputWrapper : ISnowBallInput
         Random = 0,
         Stay,
         RandomWalk,
-        AttackPlayer
+        AttackPlayer,
+        Wait
     }
 
     private int normalMask; //!< 通常走行時の設置判定用レイヤーマスク
@@ -83,6 +85,7 @@ public class AIInputWrapper : ISnowBallInput
             case AiType.AttackPlayer:
                 ai = new AIControllerAttackPlayer();
                 break;
+            case AiType.Wait:
             case AiType.Stay:
                 ai = new AIControllerStay();
                 break;

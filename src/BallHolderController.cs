@@ -344,7 +344,7 @@ public class BallHolderController : MonoBehaviour
 		var moveDir = input.Direction;
         // Squaring each axis while keeping its sign softens small stick inputs.
         moveDir.x = Mathf.Abs(moveDir.x) * moveDir.x;
-        moveDir.y = Mathf.Abs(moveDir.y) * moveDir.y;
+        moveDir.z = Mathf.Abs(moveDir.z) * moveDir.z;
 
         //方向値の大きさが0より上界である場合（何らかの操作をしている場合）
         if (moveDir.magnitude > 0)

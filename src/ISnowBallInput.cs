@@ -4,12 +4,12 @@ public class ISnowBallInput : MonoBehaviour
 {
     private Vector3 direction;
 
-    public Vector3 Direction
+    public virtual Vector3 Direction
     {
         get { return direction; }
         // Longer vectors are clamped to length 1; shorter ones keep their length, so strength
         // stays proportional.
-        protected set
+        set
         {
             direction = value;
             if (direction.magnitude > 1f)

@@ -222,8 +222,6 @@ public static class LangLocalizer
 	/// </summary>
 	public static string Loc(string id, params string[] param)
 	{
-        // This line overrides the chosen language on every call.
-        CurrentLanguage = SystemLanguage.ChineseSimplified;
         // With arguments, an entry with fewer placeholders than needed makes string.Format throw.
         if (param.Length > 0)
 		{

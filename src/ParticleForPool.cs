@@ -25,7 +25,7 @@ public class ParticleForPool : MonoBehaviour
             StateManager.Title.OnStart
                 .Subscribe(a =>
                 {
-                    if (pool != null) pool.Return(this);
+                    if (pool != null && gameObject.activeSelf) pool.Return(this);
                 });
         }
 

@@ -152,7 +152,7 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
 
         // The blind is deactivated only when this 0.5s tween completes. After that, the skin popup
         // may open.
-        BlindForRankUpView.DOFade(1f, 0.5f)
+        BlindForRankUpView.DOFade(0f, 0.5f)
             .OnComplete(() => {
                 BlindForRankUpView.gameObject.SetActive(false);
                 this.gameObject.SetActive(false);

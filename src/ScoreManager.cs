@@ -174,6 +174,7 @@ public class ScoreManager : HyperCasual.SingletonMonoBehaviour<ScoreManager>
             // A winner never reaches OnDeadPlayer, so their place is set here. Before Result,
             // playerOrder stays int.MaxValue until set.
             playerOrder = 1;
+            RPTopCount.Value++;
             UpdateVictoryRate(true);
         });
         StateManager.Result.OnStart.Subscribe((a) =>
@@ -372,12 +373,6 @@ public class ScoreManager : HyperCasual.SingletonMonoBehaviour<ScoreManager>
             rank++;
         }
         RPRank.Value = rank;
-        // Top finishes are counted when experience is added. AddExtExp and AddRewardExp also land
-        // here, so a win followed by bonus calls counts more than once.
-        if (playerOrder == 1)
-        {
-            RPTopCount.Value++;
-        }
     }
     private void SaveScore()
     {

@@ -318,10 +318,9 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager>
             isExistChanges = true;
         });
 
-        // Overrides the language with Simplified Chinese on every launch, after RPLanguageSetting
-        // was already read from the localizer.
-        LangLocalizer.SetLangByUser(SystemLanguage.ChineseSimplified);
-        PlayerPrefs.Save();
+        // Hands the language chosen on the settings screen to the localizer; the first call, made
+        // during Awake with the stored or device language, is skipped.
+        RPLanguageSetting.Subscribe(lang => { if (!isInInit) LangLocalizer.SetLangByUser((SystemLanguage)lang); PlayerPrefs.Save(); });
         isExistChanges = true;
         // Cleared after the subscribers' initial calls have set it, so startup itself does not
         // count as a user change.
@@ -336,6 +335,14 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager>
     {
         yield return new WaitUntil(() => finished);
         StateManager.Instance.ShiftTo(StateManager.Title);
+    }
+
+    // Sent by RemoteConfigManager once the fetch has ended and the values are applied.
+    private void OnRemoteConfigFetched(bool success)
+    {
+        successFetch = success;
+        isFetchedRemoteConfigFirst = success;
+        finished = true;
     }
 
 

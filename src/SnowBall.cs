@@ -68,9 +68,6 @@ public class SnowBall : MonoBehaviour
             rigid = GetComponent<Rigidbody>();
         }
 
-        // Position is zeroed after Move, so the ball sits at the origin until the next FixedUpdate
-        // moves it back to the anchor.
-        transform.position = Vector3.zero;
         rigid.velocity = Vector3.zero;
         rigid.angularVelocity = Vector3.zero;
         transform.rotation = Quaternion.identity;
@@ -234,7 +231,7 @@ public class SnowBall : MonoBehaviour
         crashEffect.transform.position = this.transform.GetChild(0).position
                                     - this.mainCamera.transform.forward;
         crashEffect.transform.localScale = transform.localScale * 0.3f;
-        crashEffect.Play(0.7f, PoolManager.Instance.crashEffectPool);
+        crashEffect.Play(0.7f, PoolManager.Instance.crashEffectPool, null);
 
         transform.position = Vector3.zero;
 
@@ -278,5 +275,6 @@ public class SnowBall : MonoBehaviour
         brokenEffect.transform.position = this.transform.GetChild(0).position
                                     - mainCamera.transform.forward * this.transform.localScale.x;
         brokenEffect.transform.localScale = transform.localScale * 0.3f;
+        brokenEffect.Play(0.7f, PoolManager.Instance.crashEffectPool, null);
     }
 }

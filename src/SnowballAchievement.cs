@@ -43,13 +43,13 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
 
         var score = ScoreManager.Instance;
         // Skins are looked up by name in the "Character" group only.
-        var skins = SettingsObject<SkinManager>.Instance.GetSkinGroup("Character");
+        var skins = SettingsObject<HyperCasual.User.SkinManager>.Instance.GetSkinGroup("Character");
         Action<string, Achievement> connectWithSkin = (name, ac) =>
         {
             // Find returns null when no skin has this name. That null is passed on to
             // TryConnectAchievementAndSkin as it is.
             var skin = skins.Skins.Find(a => a.Name == name);
-            SettingsObject<SkinManager>.Instance.TryConnectAchievementAndSkin(skin,ac);
+            SettingsObject<HyperCasual.User.SkinManager>.Instance.TryConnectAchievementAndSkin(skin,ac);
         };
         var userData = SettingsObject<UserDataManager>.Instance;
         
@@ -223,9 +223,8 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
             "Default");
         achievements.Add(aKillTotal1003);
         connectWithSkin("KillTotal50", aKillTotal1003);
-        // These total-kill tiers are re-checked when the per-game kill count updates. No separate
-        // total-kill stream is used.
-        score.OnUpdateKillPerOneGame.Subscribe(a =>
+        // These total-kill tiers are re-checked when the total kill count updates.
+        score.OnUpdateTotalKill.Subscribe(a =>
         { 
             aKillTotal1003.TryAchieving();
         });
@@ -241,7 +240,7 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
             "Default");
         achievements.Add(aKillTotal1002);
         connectWithSkin("KillTotal100", aKillTotal1002);
-        score.OnUpdateKillPerOneGame.Subscribe(a =>
+        score.OnUpdateTotalKill.Subscribe(a =>
         { 
             aKillTotal1002.TryAchieving();
         });
@@ -256,7 +255,7 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
             "Default");
         achievements.Add(aKillTotal1001);
         connectWithSkin("KillTotal300", aKillTotal1001);
-        score.OnUpdateKillPerOneGame.Subscribe(a =>
+        score.OnUpdateTotalKill.Subscribe(a =>
         { 
             aKillTotal1001.TryAchieving();
         });
@@ -271,7 +270,7 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
             "Default");
         achievements.Add(aKillTotal1000);
         connectWithSkin("KillTotal1000", aKillTotal1000);
-        score.OnUpdateKillPerOneGame.Subscribe(a =>
+        score.OnUpdateTotalKill.Subscribe(a =>
         { 
             aKillTotal1000.TryAchieving();
         });

@@ -47,25 +47,31 @@ public class SnowballEventManager
 
     public static void SendEventGameResult(int playCount, int sec, int kill, int order)
     {
+        AnalyticsManager.SendEvent(EventKeyGameResult, playCount, sec, kill, order);
     }
 
     public static void SendEventPlayerStatus(int playCount,  int exp, int rank, float victoryRate)
     {
+        AnalyticsManager.SendEvent(EventKeyPlayerStatus, playCount, exp, rank, victoryRate);
     }
 
     public static void SendEventCollectPlayerName(string name)
     {
+        AnalyticsManager.SendEvent(EventKeyCollectName, name);
     }  
 
     public static void SendEventStartTournament(int round)
     {
+        AnalyticsManager.SendEvent(EventKeyStartTournament, round);
     }
 
     public static void SendEventEndTournament(int round, bool isVictory)
     {
+        AnalyticsManager.SendEvent(EventKeyEndTournament, round, isVictory);
     }
 
     public static void SendEventChangeSkin(string skinName)
     {
+        AnalyticsManager.SendEvent(EventKeyChangeSkin, skinName);
     }
 }

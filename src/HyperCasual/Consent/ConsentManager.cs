@@ -1,3 +1,6 @@
+using HyperCasual.Analytics;
+using HyperCasual.Analytics.Adapters;
+using HyperCasual.RemoteConfig;
 using HyperCasual.Runner;
 using HyperCasual.User;
 using System;
@@ -143,6 +146,7 @@ namespace HyperCasual.Consent
                         Dialog.HideDialog();
                         Dialog.ShowIndicator();
                         ActivateManagers();
+                        HideAll();
                     });
                 }
                 else
@@ -214,23 +218,30 @@ namespace HyperCasual.Consent
 
         void ActivateAnalyticsManager(bool isConsentedToGeisha)
         {
+            // The log adapter always runs; the adapters that send data off the device need consent.
+            AnalyticsManager.SetAdapters(isConsentedToGeisha
+                ? new AnalyticsAdapter[] { new UnityLogAnalyticsAdapter(), UnityAnalyticsAdapter.CreateDefault(), TenjinAdapter.CreateDefault() }
+                : new AnalyticsAdapter[] { new UnityLogAnalyticsAdapter() });
+            ShowLog("Consent: analytics activated (consented: " + isConsentedToGeisha + ")");
         }
 
         void ActivateAdManager(bool isConsentedToGeisha)
         {
+            AdmobConsentChecker.Instance.SetAdConsent(isConsentedToGeisha);
+            ShowLog("Consent: ads activated (personalized: " + isConsentedToGeisha + ")");
         }
 
         void ActivateRemoteConfigManager(bool isConsentedToGeisha)
         {
+            ShowLog("Consent: remote config activated");
+            RemoteConfigManager.Activate();
         }
 
         void HideAll()
         {
             Dialog.HideIndicator();
-            Dialog.HideBackground(immidiate: true);
+            Dialog.HideBackground(duration: 0);
             isInitializing = false;
-            // Only this path marks the manager initialized; the accept path leaves isInitializing
-            // set.
             IsInitialized = true;
         }
 

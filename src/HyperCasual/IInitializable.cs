@@ -1,0 +1,9 @@
+namespace HyperCasual
+{
+    public interface IInitializable
+    {
+        bool IsInitialized { get; }
+
+        void Init();
+    }
+}

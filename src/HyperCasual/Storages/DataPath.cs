@@ -1,0 +1,10 @@
+namespace HyperCasual.Storages
+{
+    /// <summary>
+    /// The folder that stored data lives in.
+    /// </summary>
+    public interface DataPath
+    {
+        string Path { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace HyperCasual.Storages
+{
+    public enum LogLevel
+    {
+        Info,
+    }
+}
