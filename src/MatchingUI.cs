@@ -96,7 +96,7 @@ public class MatchingUI : MonoBehaviour
     {
         Transform matchingUI = matchingPlayerUIs[joinedIndex];
 
-        matchingUI.GetComponentInChildren<Image>().sprite
+        matchingUI.GetComponentInChildren<Image>(true).sprite
             = RankIcons.Instance.GetImageFromIdx(enemy.Rank);
 
         // Because worldPositionStays is false, the values below are relative to the card.

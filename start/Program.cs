@@ -11,6 +11,26 @@ public static class Program
 {
     public static void Main()
     {
+        Boot();
+        Console.WriteLine(Commands.Help);
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            Console.WriteLine("> " + line.Trim());
+            if (!Commands.Run(line, Console.Out))
+            {
+                break;
+            }
+        }
+        Console.WriteLine("bye");
+    }
+
+    /// <summary>
+    /// Builds the scene, prints every state change, and runs frames until the title has settled.
+    /// </summary>
+    public static void Boot()
+    {
         SceneBuilder.Build();
 
         // Every state change is printed, as "state: Title".
@@ -28,17 +48,5 @@ public static class Program
         }
         // Lets the title settle (its texts, the consent dialog) before the first command.
         Engine.Run(0.5f);
-        Console.WriteLine(Commands.Help);
-
-        string line;
-        while ((line = Console.ReadLine()) != null)
-        {
-            Console.WriteLine("> " + line.Trim());
-            if (!Commands.Run(line, Console.Out))
-            {
-                break;
-            }
-        }
-        Console.WriteLine("bye");
     }
 }

@@ -37,11 +37,11 @@ namespace HyperCasual.Storages
         }
 
         /// <summary>
-        /// The data folder is read on every call, so a store is cached per folder and name.
+        /// The same name always reaches the same store, kept in a file of the persistent data folder.
         /// </summary>
         public static KeyValueStore Get(string name)
         {
-            string filePath = Path.Combine(Application.persistentDataPath, FolderName, name + ".json");
+            string filePath = Path.Combine(UnityPersistentDataPath.Instance.Path, FolderName, name + ".json");
             lock (stores)
             {
                 if (!stores.TryGetValue(filePath, out var store))
