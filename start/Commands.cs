@@ -94,7 +94,7 @@ public static class Commands
             output.WriteLine("no active button " + name);
             return;
         }
-        var button = buttons.FirstOrDefault(b => b.interactable && b.enabled);
+        var button = buttons.FirstOrDefault(b => b.IsInteractable() && b.enabled);
         if (button == null)
         {
             output.WriteLine("button " + name + " is not interactable");

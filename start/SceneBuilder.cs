@@ -168,14 +168,15 @@ public static class SceneBuilder
         var consent = Asset<ConsentManager>("ConsentManager");
         Set(consent, "consentDialogPrefab", ConsentDialogPrefab());
         Set(consent, "isSensitiveRegionForDebug", true);
+        Set(consent, "showsDebugLog", true);
         Resources.Register(typeof(ConsentManager).Name, consent);
 
         var settings = Asset<CrossPromotionAdSettings>("CrossPromotionAdSettings");
-        foreach (var app in new[] { "snowracer", "icepuzzle" })
+        foreach (var app in new[] { "othergame1", "othergame2" })
         {
             settings.settings.Add(new CrossPromotionAdSetting
             {
-                AppTitleText = app == "snowracer" ? "Snow Racer" : "Ice Puzzle",
+                AppTitleText = app == "othergame1" ? "Other Game 1" : "Other Game 2",
                 AppIdentifier = "com.example." + app,
                 VideoClip = new VideoClip { name = app },
                 IOSClickLink = CrossPromotionHost + "/" + app + "/ios/click",
@@ -228,8 +229,11 @@ public static class SceneBuilder
         var go = Go("SnowBall");
         go.tag = "SnowBall";
         go.AddComponent<Rigidbody>().useGravity = false;
-        go.AddComponent<SphereCollider>().radius = 0.5f;
-        var model = Go("Model", go.transform);
+        // The ball's pivot is its back bottom point, so it grows up and away from its holder.
+        var sphere = go.AddComponent<SphereCollider>();
+        sphere.radius = 0.5f;
+        sphere.center = new Vector3(0, 0.5f, 0.5f);
+        var model = Go("Model", go.transform, new Vector3(0, 0.5f, 0.5f));
         var ball = go.AddComponent<SnowBall>();
         Set(ball, "mainCamera", Camera.transform);
         Set(ball, "modelTransform", model.transform);
@@ -258,7 +262,7 @@ public static class SceneBuilder
         var collider = go.AddComponent<SphereCollider>();
         collider.radius = 0.5f;
         collider.center = new Vector3(0, 0.5f, 0);
-        var holdPos = Go("SnowBallHoldPos", go.transform, new Vector3(0, 0.5f, 1.1f));
+        var holdPos = Go("SnowBallHoldPos", go.transform, new Vector3(0, 0, 1.1f));
 
         var arm = Go("RescueArm", go.transform);
         var rescue = arm.AddComponent<RescueArm>();
@@ -440,6 +444,8 @@ public static class SceneBuilder
         Set(skin, "ColorSelectButtonPrefab", colorButton.GetComponent<EffectButton>());
         Set(skin, "SelectSkinButton", Button("SelectSkinButton", skin.transform));
         Fill(skin);
+        // The skin pages scroll sideways only (one row: InitPages(count, 1)).
+        ((ScrollSnap)Get(skin, "scrollSnap")).vertical = false;
         ((Button)Get(skin, "SelectSkinButton")).onClick.AddListener(skin.OnClickSelectSekinButton);
         Button("SkinCancelButton", skin.transform, "Back").onClick.AddListener(skin.OnClickCancelButton);
 

@@ -68,10 +68,11 @@ namespace UTNotifications
             return node;
         }
 
-        // The array node type is declared by the game (UTNotifications.JSONArray), so it is looked up.
+        // The array node type is declared by the game (UTNotifications.JSONArray), so it is looked up
+        // among the assemblies of this stand-in's own load context (the tests load the game several times).
         static JSONNode NewArray()
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies()
+            var type = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(JSONNode).Assembly).Assemblies
                 .Select(a => a.GetType("UTNotifications.JSONArray", false)).First(t => t != null);
             return (JSONNode)Activator.CreateInstance(type);
         }
