@@ -106,7 +106,7 @@ public class ServicesTests
         Assert.Contains("RemoteConfig: fetch failed", first);
 
         File.WriteAllText(file, "{ \"enable_small_number_at_first\": true, \"number_of_people_at_fist\": 1, " +
-            "\"intersticial_sec\": 45, \"enemys_move_sensitivity_when_player_lose\": 0.25, \"enable_collect_name\": false }");
+            "\"intersticial_sec\": 45, \"enemys_move_sensitivity_when_player_lose\": 0.25, \"enable_collect_name\": false, \"enable_matching_ui\": true }");
         GameRun.Isolated(typeof(ServicesTests), nameof(ValidConfigBody), dir);
     }
 
@@ -134,9 +134,14 @@ public class ServicesTests
         Assert.Equal(45f, settings.IntersticialSec);
         Assert.Equal(0.25f, settings.EnemysMoveSensitivityWhenPlayerLose);
         Assert.False(settings.EnableCollectName);
-        // The first match brings one enemy instead of four.
-        Play.Do("click PlayButton");
+        // The first match brings one enemy instead of four, shown joining on the matching screen
+        // before the countdown.
+        string matching = Play.Do("click PlayButton", "wait 1", "screen");
         Assert.Single(GameRuleController.Instance.ActiveEnemies);
+        Assert.StartsWith("state: Matching", matching);
+        Assert.Contains(GameRuleController.Instance.ActiveEnemies[0].PlayerName, matching);
+        Play.Do("wait 4");
+        Assert.False(StateManager.Instance.NowStateIs(StateManager.Matching));
         Play.NoExceptions();
     }
 }
