@@ -51,7 +51,6 @@ public static class SceneBuilder
         BuildSettingsAssets();
 
         var managers = Go("Managers");
-        Add<StateManager>("StateManager", managers.transform);
         var rule = Add<GameRuleController>("GameRuleController", managers.transform);
         var score = Add<ScoreManager>("ScoreManager", managers.transform);
         var setting = Add<SettingManager>("SettingManager", managers.transform);
@@ -133,6 +132,9 @@ public static class SceneBuilder
         Set(setting, "enableVipRoute", true);
 
         BuildPanels(ui.transform);
+        // After the others, so the pass-through from Back to Title (StateManager.Start) comes after
+        // their own Back handlers, which put the match away (the player's held ball among them).
+        Add<StateManager>("StateManager", managers.transform);
         // Added last, so its Start (which enters the title) runs after every other Start has
         // subscribed to the states.
         BuildTitle(title);

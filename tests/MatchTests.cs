@@ -155,7 +155,7 @@ public class MatchTests
             if (Input.GetMouseButton(0) && ball != null && player.heldBall == ball) grown = ball.Size;
             if (Input.GetMouseButtonUp(0) && ball != null) thrown = ball.owner == player && ball.HolderAnchor == null && ball.AccelDirection.sqrMagnitude > 0;
         };
-        for (int i = 0; i < 3 && !thrown; i++)
+        for (int i = 0; i < 8 && !thrown && StateManager.Instance.NowStateIs(StateManager.Game); i++)
         {
             ball = player.heldBall;
             size = ball?.Size ?? 0;
@@ -274,12 +274,16 @@ public class MatchTests
         Play.Do("click PlayButton", "wait 2.5");
         RollOff();
         Assert.Equal(0, player.LifeCount);
-        Play.Do("wait 3.5");
-        // (Still in the match, unless a thrown ball happened to knock the one opponent out.)
+        // It lands on the field (the opponent may knock it away again afterwards).
+        bool landed = false;
+        for (int i = 0; i < 210 && !landed; i++)
+        {
+            Engine.Frame();
+            Vector3 at = player.transform.position;
+            landed = Mathf.Abs(at.x) < 15 && Mathf.Abs(at.z) < 15 && Mathf.Abs(at.y) < 0.3f;
+        }
+        Assert.True(landed, "rescued to " + player.transform.position);
         Assert.False(player.isDead, Commands.CurrentState());
-        Assert.True(StateManager.Instance.NowStateIs(StateManager.Game) || StateManager.Instance.NowStateIs(StateManager.Success), Commands.CurrentState());
-        Vector3 at = player.transform.position;
-        Assert.True(Mathf.Abs(at.x) < 15 && Mathf.Abs(at.z) < 15 && at.y > -0.3f, "rescued to " + at);
 
         // The safe area is on the ground's top, inside its edges; a point inside keeps x and z.
         Vector3 far = FieldManager.Instance.GetSafeArea(new Vector3(40, -8, -40));

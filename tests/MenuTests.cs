@@ -284,12 +284,13 @@ public class MenuTests
 
     public static void CrossPromotionBody()
     {
-        Play.Boot();
-        Play.Do("screen");
         // The impression request runs on a worker; frames go on until its answer is logged.
         Printed(printed =>
         {
-            for (int i = 0; i < 7200 && !printed.ToString().Contains("Error While Sending"); i++)
+            Play.Boot();
+            Play.Do("screen");
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < 20 && !printed.ToString().Contains("Error While Sending"))
             {
                 Engine.Frame();
             }

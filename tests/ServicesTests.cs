@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using HyperCasual;
 using HyperCasual.Consent;
 using UniRx;
@@ -91,8 +92,8 @@ public class ServicesTests
         Play.Do("type PlayerNameField Bob");
         Console.WriteLine(Mark);
         Play.Do("click AcceptButton", "type PlayerNameField Bob");
-        Play.Do("click PlayButton", "wait 3", "swipe 300 300 6", "wait 5");
-        Assert.Equal("Result", Commands.CurrentState());
+        Play.Do("click PlayButton");
+        MenuTests.LoseMatch();
         Play.NoExceptions();
     }
 
@@ -136,11 +137,16 @@ public class ServicesTests
         Assert.False(settings.EnableCollectName);
         // The first match brings one enemy instead of four, shown joining on the matching screen
         // before the countdown.
-        string matching = Play.Do("click PlayButton", "wait 1", "screen");
+        Play.Do("click PlayButton");
         Assert.Single(GameRuleController.Instance.ActiveEnemies);
-        Assert.StartsWith("state: Matching", matching);
-        Assert.Contains(GameRuleController.Instance.ActiveEnemies[0].PlayerName, matching);
-        Play.Do("wait 4");
+        string name = GameRuleController.Instance.ActiveEnemies[0].PlayerName;
+        bool joined = false;
+        for (int i = 0; i < 600 && StateManager.Instance.NowStateIs(StateManager.Matching); i++)
+        {
+            joined |= UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text.Contains(name));
+            UnityEngine.Engine.Frame();
+        }
+        Assert.True(joined);
         Assert.False(StateManager.Instance.NowStateIs(StateManager.Matching));
         Play.NoExceptions();
     }

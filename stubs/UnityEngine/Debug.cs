@@ -13,7 +13,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Print("Warning: ", message);
         public static void LogError(object message) => Print("Error: ", message);
         public static void LogError(object message, Object context) => Print("Error: ", message);
-        public static void LogFormat(string format, params object[] args) => Print("", string.Format(format, args));
         public static void LogException(Exception e) => Print("", e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
         public static void LogException(Exception e, Object context) => LogException(e);
         public static void DrawLine(Vector3 start, Vector3 end) { }

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         internal void Add(Delegate d) { if (d != null) listeners.Add(d); }
         internal void Remove(Delegate d) => listeners.Remove(d);
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => 0;
         protected void InvokeAll(Action<Delegate> call)
         {
             foreach (var d in listeners.ToArray()) Engine.Guard(() => call(d));

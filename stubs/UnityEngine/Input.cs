@@ -15,7 +15,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
 
         /// <summary>Host: mouse position and button 0; Down/Up come from held vs the previous frame.</summary>
         public static void SetMouse(Vector3 position, bool isHeld)

@@ -38,8 +38,6 @@ namespace UnityEngine
             }
         }
         public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z));
-        public void Sleep() => velocity = angularVelocity = Vector3.zero;
-        public void WakeUp() { }
     }
 
     public class Collider : Component
@@ -115,8 +113,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity;
         public ContactPoint[] contacts;
         public Transform transform => gameObject.transform;
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public struct RaycastHit

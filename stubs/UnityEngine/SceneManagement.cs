@@ -1,13 +1,8 @@
-// Stand-in for Unity's UnityEngine.SceneManagement: one scene, the one the host builds (engine not rebuilt; see README "Stand-ins").
+// Stand-in for Unity's UnityEngine.SceneManagement namespace (imported by VipManager and the notification code; nothing in it is called).
 namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
         public string name { get; internal set; }
-    }
-
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => new Scene { name = "Main" };
     }
 }

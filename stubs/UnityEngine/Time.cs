@@ -12,9 +12,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time => inFixedStep ? (float)fixedTimeD : (float)timeD;
-        public static float fixedTime => (float)fixedTimeD;
         public static float unscaledTime => (float)unscaledTimeD;
-        public static float realtimeSinceStartup => (float)unscaledTimeD;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 

@@ -70,8 +70,6 @@ namespace UnityEngine
             var v = parentT == null ? p : parentT.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(localRot) * (v - localPos), localScl);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x != 0 ? a.x / s.x : 0, s.y != 0 ? a.y / s.y : 0, s.z != 0 ? a.z / s.z : 0);
 
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
@@ -126,7 +124,6 @@ namespace UnityEngine
             }
             Moved();
         }
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -135,7 +132,6 @@ namespace UnityEngine
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         // Direct children by name; "a/b" walks a path.
         public Transform Find(string n)

@@ -19,7 +19,6 @@ namespace UnityEngine.EventSystems
         }
         public int pixelDragThreshold = 10;
         public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
     }
 
     public class BaseEventData
@@ -28,7 +27,6 @@ namespace UnityEngine.EventSystems
         EventSystem currentInputModule;
         public bool used { get; private set; }
         public void Use() => used = true;
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -36,13 +34,9 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
-        public int pointerId { get; set; } = -1;
-        public int clickCount { get; set; }
         public bool dragging { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -12,8 +12,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool mute;
         public bool loop;
         public bool playOnAwake = true;
         bool playing;
@@ -23,21 +21,15 @@ namespace UnityEngine
         public void Play() { playing = true; startTime = Time.time; }
         public void Stop() => playing = false;
         public void Pause() => playing = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public float speed = 1f;
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters.Remove(name);
-        public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void Play(string stateName) { }
     }
 }
@@ -59,14 +51,8 @@ namespace UnityEngine.Animations
         public float weight = 1f;
         public bool locked;
         public Vector3 translationOffset;
-        public Vector3 translationAtRest;
         readonly List<ConstraintSource> sources = new List<ConstraintSource>();
 
-        public int sourceCount => sources.Count;
-        public int AddSource(ConstraintSource source) { sources.Add(source); return sources.Count - 1; }
-        public void RemoveSource(int index) => sources.RemoveAt(index);
-        public ConstraintSource GetSource(int index) => sources[index];
-        public void SetSource(int index, ConstraintSource source) => sources[index] = source;
 
         void Apply()
         {

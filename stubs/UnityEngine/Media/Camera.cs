@@ -11,15 +11,11 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public RenderTexture targetTexture;
         public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public int cullingMask = -1;
         public float depth;
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -54,16 +50,12 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
         public LightType type = LightType.Point;
-        public LightShadows shadows;
     }
 
     public static class RenderSettings
     {
         public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
         public static Material skybox;
-        public static bool fog;
-        public static Color fogColor = Color.gray;
     }
 }

@@ -41,8 +41,6 @@ namespace UnityEngine
         internal override Object CloneAsset() => new Material(this);
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name);
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.black;
         public void SetFloat(string name, float value) => floats[name] = value;
@@ -59,7 +57,6 @@ namespace UnityEngine
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-        public bool receiveShadows = true;
 
         public Material sharedMaterial
         {
@@ -98,8 +95,6 @@ namespace UnityEngine
     {
         public float time = 5f;
         public float startWidth = 1f;
-        public float endWidth = 1f;
-        public bool emitting = true;
         public void Clear() { }
     }
 
@@ -112,7 +107,6 @@ namespace UnityEngine
         float startTime;
 
         public bool isPlaying => playing && (loop || Time.time - startTime < duration);
-        public bool isStopped => !isPlaying;
 
         public void Play() => Play(true);
         public void Play(bool withChildren)

@@ -18,7 +18,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest request;
-        public UnityWebRequest webRequest => request;
         public override bool isDone { get => request.isDone; protected set { } }
     }
 
@@ -34,7 +33,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
         volatile bool done;
         public bool isDone => done;
 
@@ -65,7 +63,6 @@ namespace UnityEngine.Networking
             return new UnityWebRequestAsyncOperation { request = this };
         }
 
-        public void Abort() { }
         public void Dispose() => downloadHandler?.Dispose();
     }
 }

@@ -38,8 +38,6 @@ namespace UnityEngine
         int Index(int x, int y) => ((y % height + height) % height) * width + (x % width + width) % width;
         public Color GetPixel(int x, int y) => pixels[Index(x, y)];
         public void SetPixel(int x, int y, Color color) => pixels[Index(x, y)] = color;
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] colors) => colors.CopyTo(pixels, 0);
         /// <summary>Nothing to upload: the pixels are the texture.</summary>
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 

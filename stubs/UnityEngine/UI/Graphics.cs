@@ -10,9 +10,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
-        public int sortingOrder;
-        public Camera worldCamera;
-        public float scaleFactor = 1f;
     }
 
     /// <summary>Fades and locks a UI subtree: Selectable.IsInteractable honours interactable up the hierarchy.</summary>
@@ -40,8 +37,6 @@ namespace UnityEngine.UI
     {
         readonly List<UIVertex> verts = new List<UIVertex>();
         readonly List<int> indices = new List<int>();
-        public int currentVertCount => verts.Count;
-        public int currentIndexCount => indices.Count;
         public void Clear() { verts.Clear(); indices.Clear(); }
         public void AddVert(UIVertex v) => verts.Add(v);
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back });
@@ -54,7 +49,6 @@ namespace UnityEngine.UI
     {
         Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
-        public virtual bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
@@ -81,14 +75,12 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Text : MaskableGraphic
     {
         string m_Text = "";
         public virtual string text { get => m_Text; set { m_Text = value ?? ""; SetVerticesDirty(); } }
-        public int fontSize = 14;
     }
 
     public class Image : MaskableGraphic
@@ -99,23 +91,18 @@ namespace UnityEngine.UI
         public Sprite sprite { get => m_Sprite; set { m_Sprite = value; SetAllDirty(); } }
         public Type type;
         public float fillAmount { get => m_FillAmount; set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
     {
         Texture m_Texture;
         public Texture texture { get => m_Texture; set { m_Texture = value; SetMaterialDirty(); } }
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-        public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
-        public ScreenMatchMode screenMatchMode;
-        public float matchWidthOrHeight;
     }
 }

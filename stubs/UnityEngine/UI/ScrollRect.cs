@@ -48,8 +48,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-        public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
-        public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

@@ -81,7 +81,6 @@ namespace UnityEngine.UI
         string m_Text = "";
         public int characterLimit;
         public Text textComponent;
-        public Graphic placeholder;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
