@@ -33,6 +33,7 @@ public class AIInputWrapper : ISnowBallInput
     /// Replaced in Start by ChangeAI, so this instance only covers the frames before Start runs.
     /// </summary>
     private AIController ai = new AIControllerRandomWalk();
+    private bool waiting; //!< Wait: an opening pause until the match begins
     private void Start()
     {
         character = GetComponent<BallHolderController>();
@@ -45,6 +46,8 @@ public class AIInputWrapper : ISnowBallInput
 
     private void Update()
     {
+        // Once the match begins, an enemy still in Wait takes up the AI that ChangeAI() picks.
+        if (waiting && StateManager.Instance.NowStateIs(StateManager.Game)) ChangeAI();
         //AIの更新
         ai.Update();
     }
@@ -54,6 +57,7 @@ public class AIInputWrapper : ISnowBallInput
     /// </summary>
     public void ChangeAI(AiType type = AiType.Random)
     {
+        waiting = type == AiType.Wait;
         if (type == AiType.Random)
         {
             // For the first three plays, when the setting allows it, opponents always walk

@@ -45,7 +45,7 @@ public static class LangLocalizer
 		// string.Format on them.
 		langMap.Add("common.rank", new LangSet("{0} rank", "{0}ランク", "{0}段位"));
 		langMap.Add("common.rank.bronze", new LangSet("bronze", "ブロンズ", "青铜"));
-		langMap.Add("common.rank.silver", new LangSet("sliver", "シルバー", "白银"));
+		langMap.Add("common.rank.silver", new LangSet("silver", "シルバー", "白银"));
 		langMap.Add("common.rank.gold", new LangSet("gold", "ゴールド", "黄金"));
 		langMap.Add("common.rank.diamond", new LangSet("diamond", "ダイヤモンド", "钻石"));
 		langMap.Add("common.rank.expert", new LangSet("expert", "エキスパート", "大师"));

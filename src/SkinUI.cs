@@ -214,7 +214,7 @@ public class SkinUI : HyperCasual.SingletonMonoBehaviour<SkinUI>
             effectButton.onClick.AddListener(() => ChangeColor(color));
         }
 
-        scrollSnap.InitPages(skinDataList.Count, 1);
+        scrollSnap.InitPages(skinDataList.Count, 0);
 
         scrollSnap.OnStartDrag += () =>
         {

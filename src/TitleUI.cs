@@ -187,6 +187,12 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
     VipCloseButton.onClick.AddListener(() => {
       VipUIBase.SetActive(false);
     });
+    TermsOfUseButton.onClick.AddListener(() => {
+      Application.OpenURL(HyperCasual.Consent.ConsentManager.TermsURL);
+    });
+    PrivacyPolicyButon.onClick.AddListener(() => {
+      Application.OpenURL(HyperCasual.Consent.ConsentManager.PrivacyPolicyURL);
+    });
     SingletonMonoBehaviour<VipManager>.Instance.OnActiveNoAds += () => {
     };
     SingletonMonoBehaviour<VipManager>.Instance.OnActiveVip += CompletePurchasingVip;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -16,7 +17,7 @@ public static class Commands
     public const int FramesAfterCommand = 5;
 
     public const string Help =
-        "commands: click NAME | swipe DX DY SECONDS | wait SECONDS | type NAME TEXT | key escape | screen | quit";
+        "commands: click NAME [K] | swipe DX DY SECONDS | wait SECONDS | type NAME TEXT | key escape | screen | quit";
 
     /// <summary>Runs one command line; returns false on quit.</summary>
     public static bool Run(string line, TextWriter output)
@@ -33,8 +34,8 @@ public static class Commands
                 case "quit":
                 case "exit":
                     return false;
-                case "click" when words.Length == 2:
-                    Click(words[1], output);
+                case "click" when words.Length == 2 || words.Length == 3:
+                    Click(words[1], words.Length == 3 ? int.Parse(words[2], CultureInfo.InvariantCulture) : 0, output);
                     break;
                 case "swipe" when words.Length == 4:
                     Swipe(Number(words[1]), Number(words[2]), Number(words[3]));
@@ -86,15 +87,16 @@ public static class Commands
         return exact.Length > 0 ? exact : all.Where(c => string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase)).ToArray();
     }
 
-    static void Click(string name, TextWriter output)
+    /// <summary>Clicks the K-th (from 1) active button of that name, or with K 0 the first that can be clicked.</summary>
+    static void Click(string name, int k, TextWriter output)
     {
         var buttons = Named<Button>(name);
-        if (buttons.Length == 0)
+        if (buttons.Length < Math.Max(k, 1))
         {
-            output.WriteLine("no active button " + name);
+            output.WriteLine("no active button " + name + (k > 0 ? " " + k : ""));
             return;
         }
-        var button = buttons.FirstOrDefault(b => b.IsInteractable() && b.enabled);
+        var button = (k > 0 ? buttons.Skip(k - 1).Take(1) : buttons).FirstOrDefault(b => b.IsInteractable() && b.enabled);
         if (button == null)
         {
             output.WriteLine("button " + name + " is not interactable");
@@ -106,22 +108,39 @@ public static class Commands
 
     /// <summary>
     /// Presses at the screen's centre, drags by (dx, dy) pixels over the given time and releases:
-    /// the swipe steers the player while held, and the release throws the snowball.
+    /// the swipe steers the player while held, and the release throws the snowball. Over a showing
+    /// scroll view, the EventSystem hands it the drag (begin drag, drag, end drag).
     /// </summary>
     static void Swipe(float dx, float dy, float seconds)
     {
         var start = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
         var delta = new Vector3(dx, dy, 0);
+        var scroll = UnityEngine.Object.FindObjectsOfType<ScrollRect>().FirstOrDefault(s => s.IsActive());
+        var drag = new PointerEventData(EventSystem.current) { position = start, dragging = true };
         Input.SetMouse(start, true);
         Engine.Frame();
+        Deliver(scroll, drag, ExecuteEvents.beginDragHandler);
         int frames = Math.Max(1, (int)Math.Round(seconds * 60));
         for (int i = 1; i <= frames; i++)
         {
-            Input.SetMouse(start + delta * ((float)i / frames), true);
+            Vector2 position = start + delta * ((float)i / frames);
+            drag.delta = position - drag.position;
+            drag.position = position;
+            Input.SetMouse(position, true);
+            Deliver(scroll, drag, ExecuteEvents.dragHandler);
             Engine.Frame();
         }
         Input.SetMouse(start + delta, false);
+        Deliver(scroll, drag, ExecuteEvents.endDragHandler);
         Frames();
+    }
+
+    static void Deliver<T>(ScrollRect scroll, PointerEventData drag, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+    {
+        if (scroll != null)
+        {
+            Engine.Guard(() => { ExecuteEvents.Execute(scroll.gameObject, drag, handler); });
+        }
     }
 
     static void Type(string name, string text, TextWriter output)

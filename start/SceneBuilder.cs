@@ -104,9 +104,13 @@ public static class SceneBuilder
 
         BuildLighting(lighting);
 
-        Set(tournament, "SpecialRewards", new[] { skinData["tournament1_santa"], skinData["Rank6Legend3"] });
+        // Only the prize that a claim gives (SnowballAchievement unlocks tournament1_santa).
+        Set(tournament, "SpecialRewards", new[] { skinData["tournament1_santa"] });
 
         var ui = Go("UI");
+        // As an overlay canvas: its centre at the screen's centre in world units, away from the
+        // arena, so the players that the matching cards hold touch none of the field's colliders.
+        ui.transform.position = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
         ui.AddComponent<AudioSource>();
         var title = Go("TitleUI", ui.transform);
 
@@ -152,8 +156,8 @@ public static class SceneBuilder
         {
             string name = CharacterSkins[i];
             var data = Asset<SkinData>(name);
-            data.SkinPrefab = Model(name, Palette[i % Palette.Length]);
             data.CanChangeColor = i % 3 == 0;
+            data.SkinPrefab = Model(name, Palette[i % Palette.Length], data.CanChangeColor);
             data.isForVip = name == "_vip_gold";
             skinData[name] = data;
             group.skins.Add(new Skin { name = name, obj = data, thumbnail = Blank(name) });
@@ -192,8 +196,11 @@ public static class SceneBuilder
         Resources.Register(typeof(CrossPromotionAdManager).Name, crossPromotion);
     }
 
-    /// <summary>A skin model: body renderer with one material, two wheel-trail anchors.</summary>
-    static Model Model(string name, Color color)
+    /// <summary>
+    /// A skin model: body renderer with one material, two wheel-trail anchors; only a skin that can
+    /// change colour has a colourable body (bodyMaterialIndex -1 otherwise).
+    /// </summary>
+    static Model Model(string name, Color color, bool colourable)
     {
         var go = Go(name);
         var material = BlankMaterial(name);
@@ -205,7 +212,7 @@ public static class SceneBuilder
             Go("TrailAnchorL", go.transform, new Vector3(-0.3f, 0, 0)).transform,
             Go("TrailAnchorR", go.transform, new Vector3(0.3f, 0, 0)).transform,
         });
-        Set(model, "bodyMaterialIndex", 0);
+        Set(model, "bodyMaterialIndex", colourable ? 0 : -1);
         Engine.MakePrefab(go);
         return model;
     }
@@ -397,7 +404,13 @@ public static class SceneBuilder
     static void BuildPanels(Transform ui)
     {
         var matching = Panel<MatchingUI>("MatchingUI", ui);
+        // The cards side by side, so the players that they hold don't touch one another.
+        var cards = Add<GridLayoutGroup>("matchingPlayersBase", matching.transform);
+        ((RectTransform)cards.transform).sizeDelta = new Vector2(UnityEngine.Screen.width, 400);
+        cards.cellSize = new Vector2(200, 300);
+        Set(matching, "matchingPlayersBase", cards.transform);
         var card = Go("MatchingPlayerCard");
+        card.AddComponent<RectTransform>();
         Add<Image>("RankIcon", card.transform);
         Engine.MakePrefab(card);
         Set(matching, "matchingPlayerObj", card.transform);
@@ -415,6 +428,8 @@ public static class SceneBuilder
         var result = Panel<ResultUI>("ResultUI", ui);
         Set(result, "orderColor", new[] { new Color(1f, 0.8f, 0.2f), new Color(0.8f, 0.8f, 0.85f), new Color(0.8f, 0.5f, 0.3f), Color.white });
         Fill(result);
+        Labels(result, "textContinueButton", "ContinueButton", "textFreeRouletteButton", "RewardRouletteButton",
+            "textRewardLifeSaverButton", "RewardGetLifeSaverButton");
         var continueButton = (Button)Get(result, "ContinueButton");
         continueButton.onClick.AddListener(result.OnClickContinueButton);
         Button("DoubleExpButton", result.transform, "x2 Exp").onClick.AddListener(result.OnClickDoubleExpButton);
@@ -433,6 +448,7 @@ public static class SceneBuilder
         });
         Set(roulette, "rewardsForTest", new[] { Reward(1f, "common.lifesaver", "+1", partComponent, roulette.RewardOfAddLife) });
         Fill(roulette);
+        Labels(roulette, "textStartSpinButton", "StartSpinButton", "textReSpinButton", "ReSpinButton", "textNoThanksButton", "EndButton");
 
         var skin = Panel<SkinUI>("SkinUI", ui);
         var skinButton = Go("SkinSelectButton");
@@ -445,9 +461,17 @@ public static class SceneBuilder
         Engine.MakePrefab(colorButton.gameObject);
         Set(skin, "ColorSelectButtonPrefab", colorButton.GetComponent<EffectButton>());
         Set(skin, "SelectSkinButton", Button("SelectSkinButton", skin.transform));
+        // The skin pages scroll sideways only: a view one screen wide over a row of one page per
+        // skin, so a drag of one page's width turns one page.
+        var snap = Add<ScrollSnap>("scrollSnap", skin.transform);
+        snap.vertical = false;
+        ((RectTransform)snap.transform).sizeDelta = new Vector2(UnityEngine.Screen.width, 800);
+        snap.content = Go("SkinSelectorBase", snap.transform).AddComponent<RectTransform>();
+        snap.content.sizeDelta = new Vector2(UnityEngine.Screen.width * CharacterSkins.Length, 800);
+        Set(skin, "scrollSnap", snap);
+        Set(skin, "SkinSelectorBase", snap.content.transform);
         Fill(skin);
-        // The skin pages scroll sideways only (one row: InitPages(count, 1)).
-        ((ScrollSnap)Get(skin, "scrollSnap")).vertical = false;
+        Labels(skin, "textSelectButton", "SelectSkinButton", "textOpenVipButton", "OpenVipButton");
         ((Button)Get(skin, "SelectSkinButton")).onClick.AddListener(skin.OnClickSelectSekinButton);
         Button("SkinCancelButton", skin.transform, "Back").onClick.AddListener(skin.OnClickCancelButton);
 
@@ -455,6 +479,7 @@ public static class SceneBuilder
         Set(useSkin, "useButton", Button("UseSkinButton", useSkin.transform));
         Set(useSkin, "closeButton", Button("UseSkinCloseButton", useSkin.transform));
         Fill(useSkin);
+        Labels(useSkin, "textUseButton", "useButton", "textCloseButton", "closeButton");
 
         var settingUI = Panel<SettingUI>("SettingUI", ui);
         Set(settingUI, "BackButton", Button("SettingBackButton", settingUI.transform));
@@ -494,10 +519,14 @@ public static class SceneBuilder
         Set(tournamentUI, "DisableClaimButtonColorBase", new Color(0.4f, 0.4f, 0.4f));
         Set(tournamentUI, "DisableClaimButtonColorCap", new Color(0.6f, 0.6f, 0.6f));
         Fill(tournamentUI);
+        Labels(tournamentUI, "textStartButton", "StartButton", "textReStartButton", "ReStartButton", "textCloseButton", "CloseButton",
+            "textClaim", "GetRewardButton");
 
         var rankUp = Panel<RankUpPopup>("RankUpPopup", ui);
         Fill(rankUp);
-        Button("RankUpCloseButton", rankUp.transform).onClick.AddListener(rankUp.OnClickCloseRankUp);
+        var rankUpClose = Button("RankUpCloseButton", rankUp.transform);
+        rankUpClose.onClick.AddListener(rankUp.OnClickCloseRankUp);
+        ((Text)Get(rankUp, "textCloseButton")).transform.SetParent(rankUpClose.transform, false);
 
         Fill(Panel<RankGauge>("RankGauge", ui));
 
@@ -509,6 +538,15 @@ public static class SceneBuilder
         Set(Panel<RankIcons>("RankIcons", ui), "rankIcons", icons);
 
         Fill(Panel<ActivePopup>("ActivePopup", ui));
+    }
+
+    /// <summary>Puts each label (a Text field) under the button (a field) it labels, so it shows and hides with it.</summary>
+    static void Labels(Component panel, params string[] labelAndButton)
+    {
+        for (int i = 0; i < labelAndButton.Length; i += 2)
+        {
+            ((Component)Get(panel, labelAndButton[i])).transform.SetParent(((Component)Get(panel, labelAndButton[i + 1])).transform, false);
+        }
     }
 
     static EffectButtonToggle Toggle(string name, Transform parent)
@@ -561,6 +599,7 @@ public static class SceneBuilder
         Set(adPlayer, "adTitle", Add<Text>("CrossPromotionTitle", cross.transform));
         Set(adPlayer, "canvasGroup", cross.AddComponent<CanvasGroup>());
         var nameField = Add<InputField>("PlayerNameField", title.transform);
+        nameField.textComponent = Add<Text>("PlayerNameText", nameField.transform);
         var play = Button("PlayButton", title.transform);
         var skin = Button("SkinButton", title.transform);
 
@@ -583,6 +622,8 @@ public static class SceneBuilder
         Set(titleUI, "textStartButton", Add<Text>("textStartButton", play.transform));
         Set(titleUI, "textSkinButton", Add<Text>("textSkinButton", skin.transform));
         Fill(titleUI);
+        Labels(titleUI, "textGetLifeSaver", "PreviousRewardButton", "textVipCloseButton", "VipCloseButton");
+        ((Text)Get(titleUI, "textVipStartButton")).transform.SetParent(vipBase.Find("VipPurchaseButton"), false);
         play.onClick.AddListener(titleUI.OnClickStartButton);
         skin.onClick.AddListener(titleUI.OnClickSkinButton);
         nameField.onEndEdit.AddListener(_ => titleUI.OnChangedName());

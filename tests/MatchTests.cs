@@ -186,6 +186,43 @@ public class MatchTests
     }
 
     [Fact]
+    public void OnTheMatchingScreenEveryoneJoinsUnharmedAndWaitingEnemiesRoamOnceTheMatchBegins()
+    {
+        string dir = GameRun.NewDataDir();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "remote-config.json"), "{\"enable_matching_ui\": true}");
+        string output = GameRun.Isolated(typeof(MatchTests), nameof(MatchingScreenBody), dir);
+        Assert.Equal(new[] { "Title", "Matching", "CountDown", "Game", "Lose", "Result", "Back", "Title" }, PrintedStates(output));
+    }
+
+    public static void MatchingScreenBody()
+    {
+        Play.Boot();
+        Play.Do("click AcceptButton", "click PlayButton");
+        for (int i = 0; i < 600 && StateManager.Instance.NowStateIs(StateManager.Matching); i++)
+        {
+            Engine.Frame();
+        }
+        // The cards held the player and every opponent away from the field: all five go on.
+        var enemies = GameRuleController.Instance.ActiveEnemies.ToArray();
+        Assert.Equal(SceneBuilder.EnemyCount, enemies.Length);
+        Assert.False(SceneBuilder.Player.isDead);
+        Play.Do("wait 2.5");
+        Assert.Equal("Game", Commands.CurrentState());
+        // The opponents, started during matching, leave their opening wait once the match begins.
+        var at = enemies.Select(e => e.transform.position).ToArray();
+        Play.Do("wait 2");
+        Assert.All(enemies.Select((e, i) => Vector3.Distance(at[i], e.transform.position)), moved => Assert.True(moved > 0.3f));
+
+        int place = 0;
+        StateManager.LosePlayer.OnStart.Subscribe(_ => place = GameRuleController.Instance.ActiveEnemies.Count + 1);
+        RollOff();
+        Play.Do("wait 4");
+        Assert.Contains("OrderHeaderText: " + ResultUI.NumToOrderText(place), Play.Do("screen"));
+        Play.Do("click ContinueButton", "wait 1");
+        Play.NoExceptions();
+    }
+
+    [Fact]
     public void AWinGivesExperienceRankAndStatisticsThatOutlastARestart()
     {
         string dataDir = GameRun.NewDataDir();

@@ -35,8 +35,10 @@ public class MenuTests
         var pages = (System.Collections.IList)SceneTools.Get(skin, "skinDataList");
         Assert.Equal(SceneBuilder.CharacterSkins.Length, pages.Count);
 
-        // A locked skin: no select or colour buttons, its achievement shows; no VIP button.
-        Page(3);
+        // Swipes turn the pages. A locked skin: no select or colour buttons, its achievement shows;
+        // no VIP button.
+        Page(Array.IndexOf(SceneBuilder.CharacterSkins, "Rank1Silver"));
+        Assert.Contains("descriptionText: Achieve silver rank", Play.Do("screen"));
         Assert.Contains("button SelectSkinButton", Play.Do("click SelectSkinButton"));
         Assert.False(Obj("ColorSelectorBase").activeSelf);
         Assert.True(Obj("achievementGauge").activeSelf);
@@ -50,8 +52,7 @@ public class MenuTests
         // The default skin can change colour: the third colour button paints its model.
         Page(0);
         Assert.True(Obj("ColorSelectorBase").activeInHierarchy);
-        var colour = Obj("ColorSelectorBase").transform.GetChild(2).GetComponent<Button>();
-        colour.onClick.Invoke();
+        Play.Do("click ColorSelectButton(Clone) 3");
         var picked = SkinManager.Instance.Colors[2];
         Assert.Equal(picked, ((SkinUI.SkinUIData)pages[0]).skinUiInstance.GetColor());
         Play.Do("click SelectSkinButton", "wait 2");
@@ -69,6 +70,18 @@ public class MenuTests
         Play.Do("click SkinButton", "wait 1");
         var pages = (System.Collections.IList)SceneTools.Get(SkinUI.Instance, "skinDataList");
         Assert.Equal(picked, ((SkinUI.SkinUIData)pages[0]).skinUiInstance.GetColor());
+
+        // An unlocked skin that can't change colour (the hidden ninja's) keeps its own colour when
+        // selected after a coloured one, and the next match wears it.
+        Play.Do("click SkinCancelButton", "wait 1", "click TitleLogoButton", "wait 4.5", "click SkinButton", "wait 1");
+        int ninja = Array.IndexOf(SceneBuilder.CharacterSkins, "findHiddenButton");
+        Page(ninja);
+        Color own = ((SkinUI.SkinUIData)pages[ninja]).skinUiInstance.GetColor();
+        Play.Do("click SelectSkinButton", "wait 2", "click PlayButton", "wait 1");
+        var worn = SceneBuilder.Player.GetComponentInChildren<Model>();
+        Assert.StartsWith("findHiddenButton", worn.name);
+        Assert.Equal(own, worn.GetColor());
+        Assert.NotEqual(picked, own);
         Play.NoExceptions();
     }
 
@@ -88,6 +101,8 @@ public class MenuTests
         Page(SceneBuilder.CharacterSkins.Length - 1);
         Play.Do("click OpenVipButton");
         Assert.True(Obj("VipUIBase").activeInHierarchy);
+        Assert.Contains("OpenURL: " + HyperCasual.Consent.ConsentManager.TermsURL, Printed("click TermsOfUseButton"));
+        Assert.Contains("OpenURL: " + HyperCasual.Consent.ConsentManager.PrivacyPolicyURL, Printed("click PrivacyPolicyButon"));
         Play.Do("click VipPurchaseButton", "wait 1");
         // The purchase closes the panel, goes back to the title with a life, and the skin unlocks.
         Assert.Equal("Title", Commands.CurrentState());
@@ -194,6 +209,8 @@ public class MenuTests
         var tournament = TournamentManager.Instance;
         Assert.Equal(1, tournament.currentRound);
         Assert.Contains("no active button TournamentReStartButton", Play.Do("click TournamentReStartButton"));
+        // A hidden button's label is hidden with it.
+        Assert.DoesNotContain("textReStartButton", Play.Do("screen"));
 
         // A won round comes back to the tournament screen with the round cleared and the timer on.
         WinRound();
@@ -227,6 +244,8 @@ public class MenuTests
         Assert.False(tournament.isFinished);
         Assert.True(Obj("TournamentStartButton").activeSelf);
         Assert.False(Obj("TournamentReStartButton").activeSelf);
+        // The one special prize was given: the next tournament offers the normal reward.
+        Assert.True(Obj("NormalReward").activeSelf);
         Play.NoExceptions();
     }
 
@@ -244,7 +263,7 @@ public class MenuTests
     public static void NameAndAdsBody()
     {
         Play.Boot();
-        Play.Do("click AcceptButton", "type PlayerNameField Snowy");
+        Assert.Contains("PlayerNameText: Snowy", Play.Do("click AcceptButton", "type PlayerNameField Snowy", "screen"));
         Assert.Equal("Snowy", SceneBuilder.Player.PlayerName);
         // VIP and no-ads are always on in this build: their title buttons and the panel stay hidden.
         Assert.Contains("no active button VipButton", Play.Do("click VipButton"));
@@ -447,15 +466,15 @@ public class MenuTests
         Play.Do("wait 3", "click ContinueButton", "wait 1");
     }
 
-    /// <summary>Snaps the skin screen to a page as a finished drag does.</summary>
+    /// <summary>
+    /// Swipes the skin list to a page as a finger does, one page's width a page and slowly enough
+    /// not to fling past it; the snap ends on that page.
+    /// </summary>
     static void Page(int index)
     {
-        var snap = (ScrollSnap)SceneTools.Get(SkinUI.Instance, "scrollSnap");
-        var drag = new PointerEventData(EventSystem.current);
-        snap.OnBeginDrag(drag);
-        snap.normalizedPosition = new Vector2(index / (float)(snap.horizontalPages - 1), 0);
-        snap.OnEndDrag(drag);
-        Engine.Run(1);
+        int pages = index - (int)SceneTools.Get(SkinUI.Instance, "currentIndex");
+        Play.Do(FormattableString.Invariant($"swipe {-pages * Screen.width} 0 {Math.Abs(pages) * 2}"), "wait 1");
+        Assert.Equal(index, (int)SceneTools.Get(SkinUI.Instance, "currentIndex"));
     }
 
     static Model TitleModel()

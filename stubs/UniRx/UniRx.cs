@@ -22,7 +22,6 @@ namespace UniRx
     {
         private readonly RxSubjects.Subject<T> inner = new RxSubjects.Subject<T>();
 
-        public bool HasObservers => inner.HasObservers;
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error);
         public void OnCompleted() => inner.OnCompleted();
@@ -71,20 +70,14 @@ namespace UniRx
     /// <summary>Runs actions from the engine's frame loop (Engine.Updated), on the game's thread.</summary>
     internal static class FrameClock
     {
-        /// <summary>
-        /// Calls <paramref name="step"/> at every Engine.Updated until it returns true (or throws).
-        /// Dropped when the engine was reset (its frame count went back), so nothing scheduled before
-        /// Engine.Reset() runs after it.
-        /// </summary>
+        /// <summary>Calls <paramref name="step"/> at every Engine.Updated until it returns true (or throws).</summary>
         public static void Every(Func<bool> step)
         {
-            int lastFrame = Time.frameCount;
             Action handler = null;
             handler = () =>
             {
-                bool reset = Time.frameCount < lastFrame, done = true;
-                lastFrame = Time.frameCount;
-                try { done = reset || step(); }
+                bool done = true;
+                try { done = step(); }
                 finally { if (done) Engine.Updated -= handler; }
             };
             Engine.Updated += handler;

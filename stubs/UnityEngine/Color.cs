@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Color and Color32 (engine not rebuilt; see README "Stand-ins").
+// Stand-in for Unity's UnityEngine.Color (engine not rebuilt; see README "Stand-ins").
 using System;
 
 namespace UnityEngine
@@ -53,16 +53,5 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() => string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-    }
-
-    [Serializable]
-    public struct Color32
-    {
-        public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-        public override string ToString() => string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 }

@@ -388,25 +388,5 @@ namespace UnityEngine
             c.destroyed = true;
             components.Remove(c);
         }
-
-        // ---- Reset ------------------------------------------------------------------------
-        /// <summary>Destroys every object, clears prefabs, Resources, coroutines, time, input and Exceptions; PlayerPrefs are re-read.</summary>
-        public static void Reset()
-        {
-            inScene = false;
-            foreach (var g in objects.ToArray())
-                if (!g.destroyed && g.transform.parent == null) DestroyNow(g);
-            foreach (var g in objects) g.destroyed = true;
-            foreach (var c in components) c.destroyed = true;
-            objects.Clear();
-            components.Clear();
-            coroutines.Clear();
-            pendingDestroys.Clear();
-            Resources.Clear();
-            PlayerPrefs.Reload();
-            Time.Reset();
-            Input.Reset();
-            Exceptions.Clear();
-        }
     }
 }

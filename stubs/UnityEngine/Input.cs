@@ -35,14 +35,6 @@ namespace UnityEngine
             keysDown.UnionWith(queued);
             queued.Clear();
         }
-
-        internal static void Reset()
-        {
-            mouse = Vector3.zero;
-            held = heldLastFrame = down = up = false;
-            queued.Clear();
-            keysDown.Clear();
-        }
     }
 
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }

@@ -33,9 +33,6 @@ namespace UnityEngine
             }
         }
 
-        // Re-read from the file at the next access (Engine.Reset).
-        internal static void Reload() => data = null;
-
         static void Set(string key, char type, string value) { Data[key] = (type, value); Save(); }
         static string Get(string key, char type) => Data.TryGetValue(key, out var v) && v.type == type ? v.value : null;
 

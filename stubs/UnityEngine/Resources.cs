@@ -9,7 +9,6 @@ namespace UnityEngine
 
         /// <summary>Host: makes an asset loadable under a path.</summary>
         public static void Register(string path, Object asset) => assets[path] = asset;
-        internal static void Clear() => assets.Clear();
 
         public static Object Load(string path) => assets.TryGetValue(path, out var a) && a != null ? a : null;
         public static T Load<T>(string path) where T : Object => Load(path) as T;

@@ -24,15 +24,5 @@ namespace UnityEngine
             timeD += frameDeltaTime;
             unscaledTimeD += FrameDelta;
         }
-
-        internal static void Reset()
-        {
-            timeD = unscaledTimeD = fixedTimeD = 0;
-            inFixedStep = false;
-            frameDeltaTime = unscaledDeltaTime = 0;
-            fixedDeltaTime = 0.02f;
-            timeScale = 1f;
-            frameCount = 0;
-        }
     }
 }

@@ -36,37 +36,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Animations
 {
-    public struct ConstraintSource
-    {
-        public Transform sourceTransform;
-        public float weight;
-    }
-
-    /// <summary>While active, puts its object at the weighted mean of its sources plus translationOffset after LateUpdate.</summary>
+    /// <summary>On and off only: the sources it would follow are set in a scene's editor, which the start has none of.</summary>
     public class PositionConstraint : Behaviour
     {
-        static PositionConstraint() { Engine.LateUpdated += () => { foreach (var c in FindObjectsOfType<PositionConstraint>()) c.Apply(); }; }
-
         public bool constraintActive;
-        public float weight = 1f;
-        public bool locked;
-        public Vector3 translationOffset;
-        readonly List<ConstraintSource> sources = new List<ConstraintSource>();
-
-
-        void Apply()
-        {
-            if (!constraintActive || !enabled) return;
-            Vector3 sum = Vector3.zero;
-            float total = 0f;
-            foreach (var s in sources)
-            {
-                if (s.sourceTransform == null) continue;
-                sum += s.sourceTransform.position * s.weight;
-                total += s.weight;
-            }
-            if (total <= 0f) return;
-            transform.position = Vector3.Lerp(transform.position, sum / total + translationOffset, weight);
-        }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
         public Shader shader;
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Dictionary<string, float> floats = new Dictionary<string, float>();
-        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader)
         {
@@ -36,7 +35,6 @@ namespace UnityEngine
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
-            textures = new Dictionary<string, Texture>(source.textures);
         }
         internal override Object CloneAsset() => new Material(this);
 
@@ -45,8 +43,6 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.black;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public class Renderer : Component

@@ -20,28 +20,14 @@ namespace UnityEngine
         public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
     }
-
-    public struct UIVertex
-    {
-        public Vector3 position;
-        public Vector3 normal;
-        public Color32 color;
-        public Vector2 uv0;
-    }
 }
 
 namespace UnityEngine.UI
 {
-    /// <summary>Mesh data a Graphic fills in OnPopulateMesh.</summary>
-    public class VertexHelper : IDisposable
+    /// <summary>Mesh data a Graphic fills in OnPopulateMesh (none is built here).</summary>
+    public class VertexHelper
     {
-        readonly List<UIVertex> verts = new List<UIVertex>();
-        readonly List<int> indices = new List<int>();
-        public void Clear() { verts.Clear(); indices.Clear(); }
-        public void AddVert(UIVertex v) => verts.Add(v);
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back });
-        public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-        public void Dispose() => Clear();
+        public void Clear() { }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -58,19 +44,8 @@ namespace UnityEngine.UI
         public virtual void SetVerticesDirty() => verticesDirty = true;
         public virtual void SetMaterialDirty() => materialDirty = true;
 
-        /// <summary>Default mesh: one quad over the rect in the graphic's colour.</summary>
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            vh.Clear();
-            Rect r = rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
-            Color32 c = color;
-            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0, 0));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1, 0));
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
-        }
+        /// <summary>Mesh building: there is no renderer here to ask for a mesh, so none is built.</summary>
+        protected virtual void OnPopulateMesh(VertexHelper vh) { }
     }
 
     public abstract class MaskableGraphic : Graphic
