@@ -155,7 +155,7 @@ public class BallHolderController : MonoBehaviour
 						heldBall = null;
 					}
 
-					if (!isDead && snowballMakingReserve != null)
+					if (snowballMakingReserve != null)
 					{
 						StopCoroutine(snowballMakingReserve);
 					}

@@ -320,7 +320,6 @@ public class ScoreManager : HyperCasual.SingletonMonoBehaviour<ScoreManager>
     private void ResetScoreOnStartGame()
     {
         RPkillPerOneGame.Value = 0;
-        RPMaxSnowballSizeRate.Value = 0;
         ranking.Clear();
         // Stays int.MaxValue until the player dies or wins, so the BestOrder comparison in
         // SaveScore does not update.
@@ -386,8 +385,8 @@ public class ScoreManager : HyperCasual.SingletonMonoBehaviour<ScoreManager>
         store.Set(Keys.victoryRate, VictoryRate);
         store.Set(Keys.totalBlowDistance, TotalBlowDistance);
 
-        // Best values are saved only when improved. The store value is compared directly, since
-        // the in-memory maxima are reset or persist across matches.
+        // Best values are saved only when improved. The store value is compared directly; the
+        // in-memory maxima start from it and persist across matches.
         if (BestOrder > playerOrder)
         {
             BestOrder = playerOrder;

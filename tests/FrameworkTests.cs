@@ -330,6 +330,10 @@ public class FrameworkTests
         Assert.False(lower.Success(1, 100, 0));
         Assert.True(lower.Success(1, 80, 0));
         Assert.Equal(80, lower.GetBestScore(1));
+        // The first clear of a record a start made is the best.
+        lower.StartStage(2);
+        lower.Success(2, 50, 0);
+        Assert.Equal(50, lower.GetBestScore(2));
     }
 
     public static void StageScoreAfterRestartBody()
@@ -341,8 +345,8 @@ public class FrameworkTests
         Assert.Equal(-1, stages.GetBestScore(7, -1));
         Assert.Equal(5, stages.MaxClearStageID);
         Assert.Equal(9, stages.LoadStageData<ScoreSet>(250).totalScore);
-        // Every ended attempt (4 here, 2 in "L") reached the user's game count.
-        Assert.Equal(6, SettingsObject<UserDataManager>.Instance.GetTotalGames());
+        // Every ended attempt (4 here, 3 in "L") reached the user's game count.
+        Assert.Equal(7, SettingsObject<UserDataManager>.Instance.GetTotalGames());
     }
 
     // ------------------------------------------------------------------ ordered achievements
@@ -382,6 +386,9 @@ public class FrameworkTests
         Assert.True(first.IsAchieved);
         Assert.True(second.IsAchieved);
         Assert.False(third.IsAchieved);
+        // Its predecessor was achieved before the restart: it is unlocked at once.
+        manager.CheckAllAchievement();
+        Assert.True(third.IsAchieved);
     }
 
     // ------------------------------------------------------------------ skin selector and gauge
@@ -450,6 +457,9 @@ public class FrameworkTests
         Set(selector, "dialog", dialog);
         var achievementText = Add<Text>("AchievementText", root.transform);
         Set(selector, "achievementText", achievementText);
+        var scroll = Add<ScrollRect>("Scroll", root.transform);
+        scroll.horizontal = false;
+        Set(selector, "scroll", scroll);
 
         Play.Do("click TitleLogoButton", "wait 4.5");
         selector.Show();
@@ -458,6 +468,8 @@ public class FrameworkTests
         int count = SceneBuilder.CharacterSkins.Length;
         Assert.Equal("Character", groups.GetChild(0).GetComponentInChildren<Text>().text);
         Assert.Equal(count, skins.childCount);
+        // The selected first skin is scrolled into view: the top of a vertical list.
+        Assert.Equal(new Vector2(0, 1), scroll.normalizedPosition);
         // "default" and the unlocked "findHiddenButton" are available.
         Assert.Equal("2/" + count, ((Text)Get(gauge, "label")).text);
         Assert.Equal(200f * 2 / count, BarWidth(gauge), 3);

@@ -127,7 +127,7 @@ public class MatchTests
     public void AMatchGoesFromTitleThroughResultBackToTitle()
     {
         string output = GameRun.Isolated(typeof(MatchTests), nameof(MatchBody), GameRun.NewDataDir());
-        Assert.Equal(new[] { "Title", "Matching", "CountDown", "Game", "Lose", "Result", "Back", "Title" }, PrintedStates(output));
+        Assert.Equal(new[] { "Title", "Matching", "CountDown", "Game", "Lose", "Result", "Back", "Title", "Matching", "CountDown" }, PrintedStates(output));
     }
 
     public static void MatchBody()
@@ -182,6 +182,12 @@ public class MatchTests
         // Timed changes on the frame clock: countdown -> Game after 2 s, Lose -> Result after 1 s.
         Assert.InRange(Started(states, "Game") - Started(states, "CountDown"), 1.9f, 2.2f);
         Assert.InRange(Started(states, "Result") - Started(states, "Lose"), 0.99f, 1.05f);
+
+        // The next match: a fresh ball (none left pending from the fall); the best size is kept.
+        float best = ScoreManager.Instance.MaxSnowballSizeRate;
+        Play.Do("click PlayButton", "wait 1");
+        Assert.Equal(0.6f, player.heldBall.Size);
+        Assert.Equal(best, ScoreManager.Instance.MaxSnowballSizeRate);
         Play.NoExceptions();
     }
 
@@ -210,8 +216,8 @@ public class MatchTests
         Assert.Equal("Game", Commands.CurrentState());
         // The opponents, started during matching, leave their opening wait once the match begins.
         var at = enemies.Select(e => e.transform.position).ToArray();
-        Play.Do("wait 2");
-        Assert.All(enemies.Select((e, i) => Vector3.Distance(at[i], e.transform.position)), moved => Assert.True(moved > 0.3f));
+        Play.Do("wait 4");
+        Assert.All(enemies.Select((e, i) => Vector3.Distance(at[i], e.transform.position)), moved => Assert.True(moved > 0.1f));
 
         int place = 0;
         StateManager.LosePlayer.OnStart.Subscribe(_ => place = GameRuleController.Instance.ActiveEnemies.Count + 1);

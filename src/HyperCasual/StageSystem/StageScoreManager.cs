@@ -246,7 +246,7 @@ namespace HyperCasual.StageSystem
 				}
 				scoreSet.isStartStageCalled = false;
 
-				if (isBetterScore (scoreSet.bestScore, score)) {
+				if (scoreSet.clearCount == 1 || isBetterScore (scoreSet.bestScore, score)) {
 					scoreSet.bestScore = score;
 					isBestScore = true;
 				}

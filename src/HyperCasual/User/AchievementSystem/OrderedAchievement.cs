@@ -6,8 +6,8 @@ using UnityEngine;
 namespace HyperCasual.User.AchievementSystem
 {
     /// <summary>
-    /// Starts locked and can be achieved only after the achievement registered before it raises
-    /// OnAchieved.
+    /// Starts locked and can be achieved only once the achievement registered before it is
+    /// achieved.
     /// </summary>
     [Serializable]
     public class OrderedAchievement : Achievement
@@ -25,9 +25,9 @@ namespace HyperCasual.User.AchievementSystem
 
         public void RegisterToLast(Achievement last)
         {
-            if (last == null)
+            if (last == null || last.IsAchieved)
             {
-                // The first achievement in a manager has no predecessor and is unlocked at once.
+                // The first in a manager, or one after an achieved one, is unlocked at once.
                 Unlock();
             }
             else
