@@ -157,7 +157,8 @@ public class BallHolderController : MonoBehaviour
 
 					if (snowballMakingReserve != null)
 					{
-						StopCoroutine(snowballMakingReserve);
+						// Every pending ball, the untracked earlier ones too (see MakeSnowBall).
+						StopAllCoroutines();
 					}
                 }
 				catch

@@ -134,7 +134,9 @@ public class MatchTests
     {
         Play.Boot();
         var states = RecordStates();
-        string matching = Play.Do("click AcceptButton", "click PlayButton", "screen");
+        // A life (the title's video) rescues a player knocked off before its throw; a player blown
+        // into the air gets its next ball once it lands.
+        string matching = Play.Do("click AcceptButton", "click PreviousRewardButton", "wait 1.2", "click PlayButton", "screen");
         // Four opponents are matched, each with a name, shown over them from the countdown on.
         Assert.Equal(SceneBuilder.EnemyCount, GameRuleController.Instance.ActiveEnemies.Count);
         foreach (var enemy in GameRuleController.Instance.ActiveEnemies)
@@ -144,7 +146,7 @@ public class MatchTests
         Play.Do("wait 2.5");
 
         // A swipe rolls the player and grows its snowball; the release throws it. (An opponent's
-        // ball may break the held one first: then the next ball is tried.)
+        // ball may break the held one first, or a wall stop the roll: then the next ball is tried.)
         var player = SceneBuilder.Player;
         Vector3 from = player.transform.position;
         SnowBall ball = null;
@@ -155,10 +157,12 @@ public class MatchTests
             if (Input.GetMouseButton(0) && ball != null && player.heldBall == ball) grown = ball.Size;
             if (Input.GetMouseButtonUp(0) && ball != null) thrown = ball.owner == player && ball.HolderAnchor == null && ball.AccelDirection.sqrMagnitude > 0;
         };
-        for (int i = 0; i < 8 && !thrown && StateManager.Instance.NowStateIs(StateManager.Game); i++)
+        for (int i = 0; i < 40 && !(thrown && grown > size) && StateManager.Instance.NowStateIs(StateManager.Game); i++)
         {
             ball = player.heldBall;
             size = ball?.Size ?? 0;
+            grown = 0;
+            thrown = false;
             Play.Do(ball == null ? "wait 0.6" : "swipe 0 60 1");
         }
         Assert.True(thrown);
@@ -169,6 +173,7 @@ public class MatchTests
         int place = 0, kills = -1;
         StateManager.LosePlayer.OnStart.Subscribe(_ => place = GameRuleController.Instance.ActiveEnemies.Count + 1);
         StateManager.Result.OnStart.Subscribe(_ => kills = ScoreManager.Instance.KillPerOneGame);
+        RollOff();
         RollOff();
         Play.Do("wait 4");
         string result = Play.Do("screen");

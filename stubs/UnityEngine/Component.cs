@@ -69,6 +69,7 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutine(routine); }
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
 
         public static void print(object message) => Debug.Log(message);
     }
