@@ -123,7 +123,7 @@ public class BallHolderController : MonoBehaviour
 			.OnStart
 			.Subscribe(a => {
 				Init();
-			});
+			}).AddTo(this);
 
 		// enemyKillCount is the victim's kill count plus one, so absorbing a rival with 2 kills
 		// grows scale by 1.5 over 0.3 s.
@@ -165,7 +165,7 @@ public class BallHolderController : MonoBehaviour
 				{
 
 				}
-			});
+			}).AddTo(this);
 	}
 
 	/// <summary>

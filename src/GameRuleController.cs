@@ -55,8 +55,9 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
             {
                 LosePlayer(player);
                 SingletonMonoBehaviour<StateManager>.Instance.ShiftTo(StateManager.LosePlayer);
-                // With the player out, the remaining enemies switch to wandering among themselves.
-                ChangeAllEnemiesAI(AIInputWrapper.AiType.RandomWalk);
+                // With the player out, the remaining enemies switch to wandering among themselves;
+                // a lone winner keeps the Stay that LosePlayer gave it.
+                if (ActiveEnemies.Count > 1) ChangeAllEnemiesAI(AIInputWrapper.AiType.RandomWalk);
             }
         };
 

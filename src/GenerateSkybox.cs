@@ -30,8 +30,8 @@ public class GenerateSkybox : MonoBehaviour
     private Cubemap m_cubemap;
 
     /// <summary>
-    /// Builds the six cameras, renders and saves each face twice, then removes the cameras; the
-    /// render textures are not released here.
+    /// Builds the six cameras, renders and saves each face twice, then removes the cameras and
+    /// their render textures.
     /// </summary>
     public void Generate()
     {
@@ -71,6 +71,8 @@ public class GenerateSkybox : MonoBehaviour
 
             SaveTextureAsJPG(tex, Application.dataPath + "/Gem/Textures/Skybox/" + m_fileNames[i] + ".jpg");
             SaveTextureAsJPG(texBW, Application.dataPath + "/Gem/Textures/Skybox/" + m_fileNames[i] + "_wb.jpg");
+            UnityEngine.Object.DestroyImmediate(tex);
+            UnityEngine.Object.DestroyImmediate(texBW);
         }
     }
 
@@ -79,6 +81,7 @@ public class GenerateSkybox : MonoBehaviour
         for (int i = 0; i < m_cameras.Length; i++)
         {
             UnityEngine.Object.DestroyImmediate(m_cameras[i].gameObject);
+            UnityEngine.Object.DestroyImmediate(m_renderTex[i]);
         }
     }
 

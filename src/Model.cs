@@ -17,6 +17,7 @@ public class Model : MonoBehaviour
     List<TrailForPool> trails = new();
 
     IDisposable rxEvent;
+    Action<int, BallHolderController> onKillPlayer;
 
 
     public void SetColor(Color color)
@@ -53,7 +54,7 @@ public class Model : MonoBehaviour
 
         controller.OnJumping += CastOffTrail;
         controller.OnLanding += ReactiveTrail;
-        controller.OnDead += () => returnAllTrail();
+        controller.OnDead += returnAllTrail;
 
         // Detaches the handlers so the controller stops calling into a destroyed model.
         gameObject.OnDestroyAsObservable()
@@ -61,9 +62,11 @@ public class Model : MonoBehaviour
             {
                 controller.OnJumping -= CastOffTrail;
                 controller.OnLanding -= ReactiveTrail;
+                controller.OnDead -= returnAllTrail;
+                controller.OnKillPlayer -= onKillPlayer;
             });
 
-        controller.OnKillPlayer += (a, b) =>
+        controller.OnKillPlayer += onKillPlayer = (a, b) =>
         {
             foreach (TrailForPool trail in trails)
             {

@@ -23,6 +23,6 @@ public class ShootController : MonoBehaviour
                 player.Shoot();
             }
 
-        });
+        }).AddTo(this);
     }
 }

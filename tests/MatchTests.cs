@@ -339,6 +339,12 @@ public class MatchTests
         Assert.True(far.x < 15 && far.x > 10 && far.z > -15 && far.z < -10, "safe area " + far);
         Vector3 inside = FieldManager.Instance.GetSafeArea(new Vector3(3, -8, -4));
         Assert.Equal(new Vector3(3, 0, -4), inside);
+
+        // Out for good against the last opponent: the winner stands still from then on.
+        RollOff();
+        Play.Do("wait 3");
+        Assert.True(player.isDead);
+        Assert.Equal(Vector3.zero, GameRuleController.Instance.ActiveEnemies.Single().GetComponent<AIInputWrapper>().Direction);
         Play.NoExceptions();
     }
 

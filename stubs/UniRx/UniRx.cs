@@ -148,6 +148,16 @@ namespace UniRx
         }
     }
 
+    public static class DisposableExtensions
+    {
+        /// <summary>Disposes <paramref name="disposable"/> when the component's object is destroyed.</summary>
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        {
+            UniRx.Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(component).Subscribe(_ => disposable.Dispose());
+            return disposable;
+        }
+    }
+
     public static class ObserverExtensions
     {
         // System.Reactive declares the same Subscribe in namespace System (System.ObservableExtensions).
