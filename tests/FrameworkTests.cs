@@ -379,10 +379,13 @@ public class FrameworkTests
     public static void OrderedAfterRestartBody()
     {
         var manager = OrderedAchievementManager.Get("chain");
-        var first = manager.MakeNewAchievement("first", "1", () => true);
+        var first = manager.MakeNewAchievement("first", "one", () => true);
         var second = manager.MakeNewAchievement("second", "2", () => true);
         var third = (OrderedAchievement)manager.MakeNewAchievement("third", "3", () => true);
         Assert.IsType<OrderedAchievement>(first);
+        // A stored one takes the description and group given now.
+        Assert.Equal("one", first.Description);
+        Assert.Equal("OrderedDefault", first.GroupName);
         Assert.True(first.IsAchieved);
         Assert.True(second.IsAchieved);
         Assert.False(third.IsAchieved);

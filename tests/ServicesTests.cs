@@ -63,6 +63,11 @@ public class ServicesTests
         Play.Boot();
         Assert.DoesNotContain("ConsentText:", Play.Do("screen"));
         Assert.Equal("no active button AcceptButton", Play.Do("click AcceptButton").Trim());
+        // Started from the stored answer, it is initialised; a reset asks again.
+        var consent = SettingsObject<ConsentManager>.Instance;
+        Assert.True(consent.IsInitialized);
+        consent.Reset();
+        Assert.Contains("ConsentText:", Play.Do("screen"));
         Play.NoExceptions();
     }
 

@@ -11,7 +11,7 @@ namespace HyperCasual.Consent
     {
         [SerializeField]
         CanvasScaler scaler;
-        readonly Vector2 ReferenceResolutionForPortrait = new Vector2(800, 450);
+        readonly Vector2 ReferenceResolutionForPortrait = new Vector2(450, 800);
         readonly Vector2 ReferenceResolutionForSquare = new Vector2(900, 900);
         readonly Vector2 ReferenceResolutionForLandscape = new Vector2(1600, 900);
 

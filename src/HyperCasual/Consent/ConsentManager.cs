@@ -214,6 +214,8 @@ namespace HyperCasual.Consent
             ActivateAnalyticsManager(isConsentedToGeisha);
             ActivateAdManager(isConsentedToGeisha);
             ActivateRemoteConfigManager(isConsentedToGeisha);
+            isInitializing = false;
+            IsInitialized = true;
         }
 
         void ActivateAnalyticsManager(bool isConsentedToGeisha)
@@ -267,6 +269,7 @@ namespace HyperCasual.Consent
         public void Reset()
         {
             ResetConsentData();
+            IsInitialized = false;
             // Init after the reset asks again, because the cleared record has no stored answer.
             Init();
         }

@@ -43,8 +43,16 @@ namespace HyperCasual.CrossPromotion
             string clickLink = string.Empty;
             string impressionLink = string.Empty;
 
-            clickLink = crossPromotionAdSetting.AndroidClickLink;
-            impressionLink = crossPromotionAdSetting.AndroidImpressionLink;
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                clickLink = crossPromotionAdSetting.IOSClickLink;
+                impressionLink = crossPromotionAdSetting.IOSImpressionLink;
+            }
+            else
+            {
+                clickLink = crossPromotionAdSetting.AndroidClickLink;
+                impressionLink = crossPromotionAdSetting.AndroidImpressionLink;
+            }
 
             // Clears handlers from the previous ad so repeated Play calls do not stack clicks.
             crossPromotionAdButton.onClick.RemoveAllListeners();
@@ -128,6 +136,7 @@ namespace HyperCasual.CrossPromotion
             {
                 Debug.Log("Received: " + uwr.downloadHandler.text);
             }
+            uwr.Dispose();
         }
     }
 }

@@ -66,6 +66,10 @@ namespace HyperCasual.User.AchievementSystem
 			{
 				achievement = new OrderedAchievement(key, "Ordered" + groupName, description, achievingCondition);
 			}
+			else
+			{
+				achievement.SetConstData(key, "Ordered" + groupName, description, achievingCondition);
+			}
 
 			// The order of MakeNewAchievement calls defines the unlock order. The chain links to
 			// the previous entry before this one is added.
