@@ -45,9 +45,11 @@ public class IngamePraisePopup : MonoBehaviour
                     blowMeterTimer = float.MaxValue;
                     DeactiveUiWithAnimation(this.transform);
                     // Candidate enemy and best distance are cleared half a second later, while the
-                    // hide slide is still running.
+                    // hide slide is still running, unless a new hit has stopped the slide.
                     DOVirtual.DelayedCall(0.5f, () =>
                     {
+                        if (deactiveTweener == null)
+                            return;
                         currentBlowingEnemy = null;
                         maxDistancePerOnce = 0f;
                     });
@@ -143,7 +145,7 @@ public class IngamePraisePopup : MonoBehaviour
         // Snaps to the resting spot first so the slide always covers exactly 300 units to the
         // right.
         obj.localPosition = defPos;
-        deactiveTweener = obj.DOLocalMoveX(defPos.x + offset, 0.6f).SetEase(Ease.InBack).OnComplete(() => obj.gameObject.SetActive(false));
+        deactiveTweener = obj.DOLocalMoveX(defPos.x + offset, 0.6f).SetEase(Ease.InBack).OnComplete(() => { obj.gameObject.SetActive(false); deactiveTweener = null; });
     }
 
     private void Reset()
@@ -153,6 +155,7 @@ public class IngamePraisePopup : MonoBehaviour
         defeatingOverrideTimer = 0f;
         if (deactiveTweener != null)
             deactiveTweener.Kill();
+        deactiveTweener = null;
         currentBlowingEnemy = null;
         maxDistancePerOnce = 0f;
     }

@@ -126,8 +126,7 @@ public static class LangLocalizer
 
 		//	---- RatingPopup
 		langMap.Add("rate.question", new LangSet("Like our game?", "気に入りましたか？", "是否喜欢我们的游戏"));
-		// The Chinese text here is empty, so that language shows a blank line.
-		langMap.Add("rate.pleaserate", new LangSet("Please rate us.", "よろしければ評価をお願いします！", ""));
+		langMap.Add("rate.pleaserate", new LangSet("Please rate us.", "よろしければ評価をお願いします！", "请给我们评分"));
 		langMap.Add("rate.pleasetellus", new LangSet("Please tell us what you didn't like:", "気に入らなかった点を教えてください：", "请告诉我们不足之处"));
 
 		langMap.Add("popup.skin.header", new LangSet("Skin unlocked", "新スキンをゲット！", "获得新皮肤！"));

@@ -11,7 +11,7 @@ public class MatchingPlayerData : MonoBehaviour{
         // Attaches a character model to this matching row and sets its pose.
         modelInstance.transform.SetParent(this.transform);
         //	ブレンドシェイプ、エフェクトの座標、回転が変わってしまう
-        modelInstance.transform.position = new Vector3(0f, 80f, -50f);
+        modelInstance.transform.localPosition = new Vector3(0f, 80f, -50f);
         modelInstance.transform.rotation = Quaternion.Euler(4f, 145f, -4f);
         modelInstance.transform.localScale = new Vector3(60f, 60f, 60f);
     }

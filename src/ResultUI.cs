@@ -183,9 +183,10 @@ public class ResultUI : MonoBehaviour
         // 言語-ここから----
         LangLocalizer.AddActiveChangeListener(() => {
             // Relabels the rows by their child order, which matches the orders list because they
-            // are created under orderListBase in sequence.
+            // are created under orderListBase in sequence; inactive rows count too, as the screen is
+            // mostly hidden.
             int j = 0;
-            foreach (var order in orderListBase.GetComponentsInChildren<Order>())
+            foreach (var order in orderListBase.GetComponentsInChildren<Order>(true))
             {
                 order.SetOrder(j + 1, orderColor[Mathf.Min(j, 3)]);
                 j = (j + 1);

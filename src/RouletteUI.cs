@@ -167,6 +167,8 @@ public class RouletteUI : MonoBehaviour
         ReSpinButton.gameObject.SetActive(false);
         EndButton.gameObject.SetActive(false);
         RewardViewBase.gameObject.SetActive(false);
+        // Still showing while it slides out, so it takes no second tap meanwhile.
+        StartSpinButton.interactable = false;
 
         StartSpinButton.transform.DOLocalMoveY(
             -600,
@@ -236,6 +238,7 @@ public class RouletteUI : MonoBehaviour
     {
         yield return new WaitForSeconds(0.4f);
         StartSpinButton.gameObject.SetActive(true);
+        StartSpinButton.interactable = true;
         StartSpinButton.transform.localPosition -= Vector3.up * 80;
         StartSpinButton.transform.DOLocalMoveY(
             80,

@@ -28,9 +28,9 @@ public class ScrollSnap : ScrollRect
 	public void InitPages(int xPages, int yPages)
 	{
 		// Step in normalized position between adjacent pages: with 3 pages, page 1 sits at 0.5. A
-		// single page makes this divide by zero, giving infinity.
-		hPerPage = 1f / (xPages - 1);
-		vPerPage = 1f / (yPages - 1);
+		// single page keeps a step of 1, so its only page sits at 0.
+		hPerPage = 1f / Mathf.Max(xPages - 1, 1);
+		vPerPage = 1f / Mathf.Max(yPages - 1, 1);
 		horizontalPages = xPages;
 		verticalPages = yPages;
 		targetPosition = GetSnapPosition();
@@ -38,6 +38,8 @@ public class ScrollSnap : ScrollRect
 	public void SetPagePosition(int xPage, int yPage)
 	{
 		normalizedPosition = new Vector2(xPage * hPerPage, yPage * vPerPage);
+		hIndex = xPage;
+		vIndex = yPage;
 		forcePositionUpdate = true;
 		// Update is called right away so the snap target matches the new page without waiting a
 		// frame.

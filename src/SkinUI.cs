@@ -69,7 +69,7 @@ public class SkinUI : HyperCasual.SingletonMonoBehaviour<SkinUI>
             () =>
             {
                 textSelectButton.text = LangLocalizer.Loc("skin.select");
-                textOpenVipButton.text = LangLocalizer.Loc("skin.select");
+                textOpenVipButton.text = LangLocalizer.Loc("skin.buypremium");
             });
 
         StateManager.Title.OnStart.Subscribe(

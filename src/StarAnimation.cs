@@ -13,19 +13,18 @@ public class StarAnimation : MonoBehaviour
 
     public event Action OnComplete;
     /// <summary>
-    /// Sets the world position, yet both tweens move the local position, so start and goal are read
-    /// as local coordinates in the second step.
+    /// Start and goal are world positions; both tweens move the world position.
     /// </summary>
     public void Play(Vector3 start, Vector3 goal)
     {
         transform.position = start;
         Vector2 randomPos = UnityEngine.Random.insideUnitCircle * startCircleDistance;
 
-        transform.DOLocalMove(start + new Vector3(randomPos.x, randomPos.y), 0.35f)
+        transform.DOMove(start + new Vector3(randomPos.x, randomPos.y), 0.35f)
             .SetEase(Ease.OutQuint)
             .OnComplete(() =>
             {
-                transform.DOLocalMove(goal, 0.25f)
+                transform.DOMove(goal, 0.25f)
                 .OnComplete(() =>
                 {
                     // Listeners run before the object is destroyed, so they can still read the

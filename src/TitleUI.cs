@@ -71,6 +71,8 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
   private KeyValueStore dataStore;
   private Vector3 titleLogoDefPos;
   private Transform ninjaTransform;
+  private Vector3 ninjaDefPos;
+  private Quaternion ninjaDefRot;
 
   void Start()
   {
@@ -204,6 +206,8 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
       item.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
     }
     ninjaTransform = ninja.transform;
+    ninjaDefPos = ninjaTransform.localPosition;
+    ninjaDefRot = ninjaTransform.localRotation;
 
     // Shifted last, after every listener and the ninja are in place.
     StateManager.Instance.ShiftTo(StateManager.Title);
@@ -244,6 +248,8 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
     // Undoes any rotation, movement or velocity left by the logo click animation.
     TitleLogoButton.transform.localPosition = titleLogoDefPos;
     TitleLogoButton.transform.localRotation = Quaternion.identity;
+    ninjaTransform.localPosition = ninjaDefPos;
+    ninjaTransform.localRotation = ninjaDefRot;
     var rigid = TitleLogoButton.GetComponent<Rigidbody2D>();
     rigid.simulated = false;
     rigid.velocity = Vector2.zero;

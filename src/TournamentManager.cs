@@ -87,9 +87,10 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
   {
     var ret = false;
     // The expiry check must come before the date check. After a new day, StartTime stays at the
-    // old date until round 1 starts again, so the stale FinishTime marks the tournament finished
-    // and the Refresh below clears it. This expiry flag is not saved here.
-    if (FinishTime <= DateTime.Now)
+    // old date until round 1 starts again, so the stale FinishTime marks a tournament past round 1
+    // finished and the Refresh below clears it. This expiry flag is not saved here. At round 1 the
+    // window has not begun yet (a restart keeps the old StartTime), so it does not expire.
+    if (currentRound > 1 && FinishTime <= DateTime.Now)
     {
       isFinished = true;
       ret = true;

@@ -384,6 +384,37 @@ public class MatchTests
     }
 
     [Fact]
+    public void ATapOnTheSlidingSpinButtonSpinsNoMoreAndAStarFliesToItsWorldGoal()
+    {
+        string dataDir = GameRun.NewDataDir();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dataDir, "remote-config.json"), "{\"order_of_viewing_reward_within_this\": 10}");
+        GameRun.Isolated(typeof(MatchTests), nameof(SpinOnceBody), dataDir);
+    }
+
+    public static void SpinOnceBody()
+    {
+        StartMatch();
+        RollOff();
+        Play.Do("wait 4", "click RewardRouletteButton", "wait 2");
+        // One reward: a life or one gain of experience.
+        int lives = SceneBuilder.Player.LifeCount, gains = -1;
+        ScoreManager.Instance.OnUpdateExp.Subscribe(_ => gains++);
+        Play.Do("click StartSpinButton", "wait 0.3", "click StartSpinButton", "wait 11");
+        Assert.Equal(1, SceneBuilder.Player.LifeCount - lives + gains);
+
+        // A star played from world positions under a moved and scaled parent lands on the goal.
+        var parent = SceneTools.Go("StarParent", null, new Vector3(100, 50, 0));
+        parent.transform.localScale = Vector3.one * 2;
+        var star = SceneTools.Add<StarAnimation>("Star", parent.transform);
+        Vector3 goal = new Vector3(300, 400, 0), landed = Vector3.zero;
+        star.OnComplete += () => landed = star.transform.position;
+        star.Play(new Vector3(10, 20, 0), goal);
+        Play.Do("wait 1");
+        Assert.True(Vector3.Distance(goal, landed) < 0.01f, "landed at " + landed);
+        Play.NoExceptions();
+    }
+
+    [Fact]
     public void EachPlayerStartsAtItsOwnSpawnPointAndArrowsPointAtOffScreenOpponents()
     {
         GameRun.Isolated(typeof(MatchTests), nameof(FieldBody), GameRun.NewDataDir());

@@ -134,6 +134,30 @@ public class MenuTests
         Play.NoExceptions();
     }
 
+    [Fact]
+    public void ReopenedSkinListShowsTheCurrentPageAndOnePageSitsAtZero()
+    {
+        GameRun.Isolated(typeof(MenuTests), nameof(SkinPagesBody), GameRun.NewDataDir());
+    }
+
+    public static void SkinPagesBody()
+    {
+        Play.Boot();
+        // A fling, then Back before the list has settled: the list opens again on the current page.
+        Play.Do("click AcceptButton", "click SkinButton", "wait 1", "swipe -1000 0 0.1", "click SkinCancelButton", "wait 1", "click SkinButton", "wait 1");
+        var snap = (ScrollSnap)SceneTools.Get(SkinUI.Instance, "scrollSnap");
+        Assert.Equal(0, (int)SceneTools.Get(SkinUI.Instance, "currentIndex"));
+        Assert.Equal(0, snap.hIndex);
+        Assert.Equal(0f, snap.normalizedPosition.x);
+        // A list of a single page keeps it at the start.
+        var one = SceneTools.Add<ScrollSnap>("OnePage");
+        one.InitPages(1, 1);
+        one.SetPagePosition(0, 0);
+        Assert.Equal(0f, one.normalizedPosition.x);
+        Assert.Equal(0f, one.normalizedPosition.y);
+        Play.NoExceptions();
+    }
+
     // ------------------------------------------------------------------ job 8: settings
 
     [Fact]
@@ -238,7 +262,10 @@ public class MenuTests
         Assert.Equal(1, tournament.specialRewardClearedIndex);
         Assert.Contains("no active button TournamentClaimButton", Play.Do("click TournamentClaimButton"));
 
-        // A finished tournament starts again from round 1 after a rewarded video.
+        // A finished tournament starts again from round 1 after a rewarded video, also once its
+        // 30 minutes are long past (begun at midnight; before 00:30 they are not), and stays so
+        // back on the title.
+        SceneTools.Set(tournament, "StartTime", DateTime.Today);
         Play.Do("click TournamentReStartButton", "wait 1.5");
         Assert.Equal(1, tournament.currentRound);
         Assert.False(tournament.isFinished);
@@ -246,6 +273,9 @@ public class MenuTests
         Assert.False(Obj("TournamentReStartButton").activeSelf);
         // The one special prize was given: the next tournament offers the normal reward.
         Assert.True(Obj("NormalReward").activeSelf);
+        Play.Do("click TournamentCloseButton", "click TournamentButton");
+        Assert.False(tournament.isFinished);
+        Assert.True(Obj("TournamentStartButton").activeSelf);
         Play.NoExceptions();
     }
 
