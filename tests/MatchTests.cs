@@ -370,7 +370,10 @@ public class MatchTests
         for (int spin = 0; spin < 2; spin++)
         {
             int lives = player.LifeCount, exp = ScoreManager.Instance.Exp;
-            Assert.Equal("", Play.Do(spin == 0 ? "click StartSpinButton" : "click ReSpinButton", spin == 0 ? "wait 8.6" : "wait 9.6"));
+            Assert.Equal("", Play.Do(spin == 0 ? "click StartSpinButton" : "click ReSpinButton", "wait 0.3"));
+            // A second tap on the start button while it slides out spins no more.
+            if (spin == 0) Assert.Contains("not interactable", Play.Do("click StartSpinButton"));
+            Play.Do(spin == 0 ? "wait 8.3" : "wait 9.3");
             // The reward is either a life or the match's experience again (x2 .. x5).
             bool life = player.LifeCount == lives + 1;
             int added = ScoreManager.Instance.Exp - exp;
@@ -380,27 +383,6 @@ public class MatchTests
         }
         Play.Do("wait 1", "click EndButton");
         Assert.True(StateManager.Instance.NowStateIs(StateManager.Title));
-        Play.NoExceptions();
-    }
-
-    [Fact]
-    public void ATapOnTheSlidingSpinButtonSpinsNoMoreAndAStarFliesToItsWorldGoal()
-    {
-        string dataDir = GameRun.NewDataDir();
-        System.IO.File.WriteAllText(System.IO.Path.Combine(dataDir, "remote-config.json"), "{\"order_of_viewing_reward_within_this\": 10}");
-        GameRun.Isolated(typeof(MatchTests), nameof(SpinOnceBody), dataDir);
-    }
-
-    public static void SpinOnceBody()
-    {
-        StartMatch();
-        RollOff();
-        Play.Do("wait 4", "click RewardRouletteButton", "wait 2");
-        // One reward: a life or one gain of experience.
-        int lives = SceneBuilder.Player.LifeCount, gains = -1;
-        ScoreManager.Instance.OnUpdateExp.Subscribe(_ => gains++);
-        Play.Do("click StartSpinButton", "wait 0.3", "click StartSpinButton", "wait 11");
-        Assert.Equal(1, SceneBuilder.Player.LifeCount - lives + gains);
 
         // A star played from world positions under a moved and scaled parent lands on the goal.
         var parent = SceneTools.Go("StarParent", null, new Vector3(100, 50, 0));
