@@ -8,17 +8,17 @@ namespace HyperCasual.Analytics.Adapters
     /// </summary>
     public class EventKeyListFilter : EventKeyFilter
     {
-        HashSet<IEventKey> eventNames;
-        public EventKeyListFilter(HashSet<IEventKey> eventNames)
+        HashSet<IEventKey> eventKeys;
+        public EventKeyListFilter(HashSet<IEventKey> eventKeys)
         {
-            this.eventNames = eventNames;
+            this.eventKeys = eventKeys;
         }
-        public EventKeyListFilter(params IEventKey[] eventNames)
+        public EventKeyListFilter(params IEventKey[] eventKeys)
         {
-            this.eventNames = new HashSet<IEventKey>();
-            foreach (var k in eventNames)
+            this.eventKeys = new HashSet<IEventKey>();
+            foreach (var k in eventKeys)
             {
-                this.eventNames.Add(k);
+                this.eventKeys.Add(k);
             }
         }
 
@@ -26,7 +26,7 @@ namespace HyperCasual.Analytics.Adapters
         {
             // Matches by key object identity unless the key type overrides equality, so a new key
             // with the same name does not match.
-            return eventNames.Contains(eventKey);
+            return eventKeys.Contains(eventKey);
         }
     }
 }
