@@ -149,7 +149,7 @@ namespace HyperCasual.User.UI
 			    DestroyAllChildren(skinsContent);
 			    skinItems = new List<SkinItem>();
 
-			    Skin firstSelectedSkin = null;
+			    Skin selectedSkin = null;
 			    
 			    foreach (var skin in group.Skins)
 			    {
@@ -161,15 +161,15 @@ namespace HyperCasual.User.UI
 				    // If several skins are selected, the last one in the list is kept.
 				    if (skin.IsSelected)
 				    {
-					    firstSelectedSkin = skin;
+					    selectedSkin = skin;
 				    }
 			    }
 
 			    // Count > 1 keeps the division below from dividing by zero.
-			    if (scroll != null && firstSelectedSkin != null && group.Skins.Count > 1)
+			    if (scroll != null && selectedSkin != null && group.Skins.Count > 1)
 			    {
 				    // Example: index 2 of 5 skins gives 2 / 4 = 0.5.
-				    float normalizedPosition = (float)group.Skins.IndexOf(firstSelectedSkin) / (group.Skins.Count - 1);
+				    float normalizedPosition = (float)group.Skins.IndexOf(selectedSkin) / (group.Skins.Count - 1);
 				    Vector2 position = scroll.horizontal ? new Vector2(normalizedPosition, 0) : new Vector2(0, 1 - normalizedPosition);
 				    scroll.normalizedPosition = position;
 			    }
