@@ -71,82 +71,82 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
         aChamp.RegisterRatioTextFunc(() => $"{score.TopCount} / 1");
         aChamp.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aChampx204 = defaultManager.MakeNewAchievement(
+        var aChampTotal10 = defaultManager.MakeNewAchievement(
             "champTotal10",
             LangLocalizer.Loc("skin.firstplaceNtimes", 10.ToString()),
             () => score.TopCount >= 10,
             "Default");
-        achievements.Add(aChampx204);
-        connectWithSkin("champTotal10", aChampx204);
+        achievements.Add(aChampTotal10);
+        connectWithSkin("champTotal10", aChampTotal10);
         // The 10 to 200 first-place tiers all listen to the same TopCount update. They only unlock
         // at the moment the count changes after crossing their threshold.
         score.OnUpdateTopCount.Subscribe(a =>
         { 
-            aChampx204.TryAchieving();
+            aChampTotal10.TryAchieving();
         });
-        aChampx204.RegisterRatioFunc(() => score.TopCount / 10f);
-        aChampx204.RegisterRatioTextFunc(() => $"{score.TopCount} / 10");
-        aChampx204.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aChampTotal10.RegisterRatioFunc(() => score.TopCount / 10f);
+        aChampTotal10.RegisterRatioTextFunc(() => $"{score.TopCount} / 10");
+        aChampTotal10.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
-        var aChampx203 = defaultManager.MakeNewAchievement(
+        var aChampTotal30 = defaultManager.MakeNewAchievement(
             "champTotal30",
             LangLocalizer.Loc("skin.firstplaceNtimes", 30.ToString()),
             () => score.TopCount >= 30,
             "Default");
-        achievements.Add(aChampx203);
-        connectWithSkin("champTotal30", aChampx203);
+        achievements.Add(aChampTotal30);
+        connectWithSkin("champTotal30", aChampTotal30);
         score.OnUpdateTopCount.Subscribe(a =>
         { 
-            aChampx203.TryAchieving();
+            aChampTotal30.TryAchieving();
         });
-        aChampx203.RegisterRatioFunc(() => score.TopCount / 30f);
-        aChampx203.RegisterRatioTextFunc(() => $"{score.TopCount} / 30");
-        aChampx203.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aChampTotal30.RegisterRatioFunc(() => score.TopCount / 30f);
+        aChampTotal30.RegisterRatioTextFunc(() => $"{score.TopCount} / 30");
+        aChampTotal30.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aChampx202 = defaultManager.MakeNewAchievement(
+        var aChampTotal50 = defaultManager.MakeNewAchievement(
             "champTotal50",
             LangLocalizer.Loc("skin.firstplaceNtimes", 50.ToString()),
             () => score.TopCount >= 50,
             "Default");
-        achievements.Add(aChampx202);
-        connectWithSkin("champTotal50", aChampx202);
+        achievements.Add(aChampTotal50);
+        connectWithSkin("champTotal50", aChampTotal50);
         score.OnUpdateTopCount.Subscribe(a =>
         { 
-            aChampx202.TryAchieving();
+            aChampTotal50.TryAchieving();
         });
-        aChampx202.RegisterRatioFunc(() => score.TopCount / 50f);
-        aChampx202.RegisterRatioTextFunc(() => $"{score.TopCount} / 50");
-        aChampx202.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aChampTotal50.RegisterRatioFunc(() => score.TopCount / 50f);
+        aChampTotal50.RegisterRatioTextFunc(() => $"{score.TopCount} / 50");
+        aChampTotal50.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aChampx201 = defaultManager.MakeNewAchievement(
+        var aChampTotal100 = defaultManager.MakeNewAchievement(
             "champTotal100",
             LangLocalizer.Loc("skin.firstplaceNtimes", 100.ToString()),
             () => score.TopCount >= 100,
             "Default");
-        achievements.Add(aChampx201);
-        connectWithSkin("champTotal100", aChampx201);
+        achievements.Add(aChampTotal100);
+        connectWithSkin("champTotal100", aChampTotal100);
         score.OnUpdateTopCount.Subscribe(a =>
         { 
-            aChampx201.TryAchieving();
+            aChampTotal100.TryAchieving();
         });
-        aChampx201.RegisterRatioFunc(() => score.TopCount / 100f);
-        aChampx201.RegisterRatioTextFunc(() => $"{score.TopCount} / 100");
-        aChampx201.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aChampTotal100.RegisterRatioFunc(() => score.TopCount / 100f);
+        aChampTotal100.RegisterRatioTextFunc(() => $"{score.TopCount} / 100");
+        aChampTotal100.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aChampx200 = defaultManager.MakeNewAchievement(
+        var aChampTotal200 = defaultManager.MakeNewAchievement(
             "champTotal200",
             LangLocalizer.Loc("skin.firstplaceNtimes", 200.ToString()),
             () => score.TopCount >= 200,
             "Default");
-        achievements.Add(aChampx200);
-        connectWithSkin("champTotal200", aChampx200);
+        achievements.Add(aChampTotal200);
+        connectWithSkin("champTotal200", aChampTotal200);
         score.OnUpdateTopCount.Subscribe(a =>
         { 
-            aChampx200.TryAchieving();
+            aChampTotal200.TryAchieving();
         });
-        aChampx200.RegisterRatioFunc(() => score.TopCount / 200f);
-        aChampx200.RegisterRatioTextFunc(() => $"{score.TopCount} / 200");
-        aChampx200.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aChampTotal200.RegisterRatioFunc(() => score.TopCount / 200f);
+        aChampTotal200.RegisterRatioTextFunc(() => $"{score.TopCount} / 200");
+        aChampTotal200.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
         var findNinja = defaultManager.MakeNewAchievement(
             "findHiddenButton",
@@ -216,52 +216,52 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
         aBlowTotal10000m.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
         /* Kill */
-        var aKillTotal1003 = defaultManager.MakeNewAchievement(
+        var aKillTotal50 = defaultManager.MakeNewAchievement(
             "KillTotal50",
             LangLocalizer.Loc("skin.killtotalN", 50.ToString()),
             () => score.TotalKillCount >= 50,
             "Default");
-        achievements.Add(aKillTotal1003);
-        connectWithSkin("KillTotal50", aKillTotal1003);
+        achievements.Add(aKillTotal50);
+        connectWithSkin("KillTotal50", aKillTotal50);
         // These total-kill tiers are re-checked when the total kill count updates.
         score.OnUpdateTotalKill.Subscribe(a =>
         { 
-            aKillTotal1003.TryAchieving();
+            aKillTotal50.TryAchieving();
         });
         // The ratio is not clamped. For example, 75 total kills against 50 gives 1.5.
-        aKillTotal1003.RegisterRatioFunc(() => score.TotalKillCount / 50f);
-        aKillTotal1003.RegisterRatioTextFunc(() => $"{score.TotalKillCount}/50");
-        aKillTotal1003.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aKillTotal50.RegisterRatioFunc(() => score.TotalKillCount / 50f);
+        aKillTotal50.RegisterRatioTextFunc(() => $"{score.TotalKillCount}/50");
+        aKillTotal50.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
-        var aKillTotal1002 = defaultManager.MakeNewAchievement(
+        var aKillTotal100 = defaultManager.MakeNewAchievement(
             "KillTotal100",
             LangLocalizer.Loc("skin.killtotalN", 100.ToString()),
             () => score.TotalKillCount >= 100,
             "Default");
-        achievements.Add(aKillTotal1002);
-        connectWithSkin("KillTotal100", aKillTotal1002);
+        achievements.Add(aKillTotal100);
+        connectWithSkin("KillTotal100", aKillTotal100);
         score.OnUpdateTotalKill.Subscribe(a =>
         { 
-            aKillTotal1002.TryAchieving();
+            aKillTotal100.TryAchieving();
         });
-        aKillTotal1002.RegisterRatioFunc(() => score.TotalKillCount / 100f);
-        aKillTotal1002.RegisterRatioTextFunc(() => $"{score.TotalKillCount}/100");
-        aKillTotal1002.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aKillTotal100.RegisterRatioFunc(() => score.TotalKillCount / 100f);
+        aKillTotal100.RegisterRatioTextFunc(() => $"{score.TotalKillCount}/100");
+        aKillTotal100.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
-        var aKillTotal1001 = defaultManager.MakeNewAchievement(
+        var aKillTotal300 = defaultManager.MakeNewAchievement(
             "KillTotal300",
             LangLocalizer.Loc("skin.killtotalN", 300.ToString()),
             () => score.TotalKillCount >= 300,
             "Default");
-        achievements.Add(aKillTotal1001);
-        connectWithSkin("KillTotal300", aKillTotal1001);
+        achievements.Add(aKillTotal300);
+        connectWithSkin("KillTotal300", aKillTotal300);
         score.OnUpdateTotalKill.Subscribe(a =>
         { 
-            aKillTotal1001.TryAchieving();
+            aKillTotal300.TryAchieving();
         });
-        aKillTotal1001.RegisterRatioFunc(() => score.TotalKillCount / 300f);
-        aKillTotal1001.RegisterRatioTextFunc(() => $"{score.TotalKillCount}/300");
-        aKillTotal1001.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aKillTotal300.RegisterRatioFunc(() => score.TotalKillCount / 300f);
+        aKillTotal300.RegisterRatioTextFunc(() => $"{score.TotalKillCount}/300");
+        aKillTotal300.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
         var aKillTotal1000 = defaultManager.MakeNewAchievement(
             "KillTotal1000",
@@ -315,126 +315,126 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
         aLoginC7.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
         /* Rank */
-        var aRank11 = defaultManager.MakeNewAchievement(
+        var aRankSilver = defaultManager.MakeNewAchievement(
             "Rank1Silver",
             LangLocalizer.Loc("skin.achieverank", LangLocalizer.Loc("common.rank.silver")),
             () => score.Rank >= 6,
             "Default");
-        achievements.Add(aRank11);
-        connectWithSkin("Rank1Silver", aRank11);
+        achievements.Add(aRankSilver);
+        connectWithSkin("Rank1Silver", aRankSilver);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank11.TryAchieving();
+            aRankSilver.TryAchieving();
         });
         // For example, rank 3 gives 0.5 toward Silver. At the same rank, Gold shows 0.25.
-        aRank11.RegisterRatioFunc(() => score.Rank / 6f);
-        aRank11.RegisterRatioTextFunc(() => $"{score.Rank}/6");
-        aRank11.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankSilver.RegisterRatioFunc(() => score.Rank / 6f);
+        aRankSilver.RegisterRatioTextFunc(() => $"{score.Rank}/6");
+        aRankSilver.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aRank10 = defaultManager.MakeNewAchievement(
+        var aRankGold = defaultManager.MakeNewAchievement(
             "Rank2Gold",
             LangLocalizer.Loc("skin.achieverank", LangLocalizer.Loc("common.rank.gold")),
             () => score.Rank >= 12,
             "Default");
-        achievements.Add(aRank10);
-        connectWithSkin("Rank2Gold", aRank10);
+        achievements.Add(aRankGold);
+        connectWithSkin("Rank2Gold", aRankGold);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank10.TryAchieving();
+            aRankGold.TryAchieving();
         });
-        aRank10.RegisterRatioFunc(() => score.Rank / 12f);
-        aRank10.RegisterRatioTextFunc(() => $"{score.Rank}/12");
-        aRank10.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankGold.RegisterRatioFunc(() => score.Rank / 12f);
+        aRankGold.RegisterRatioTextFunc(() => $"{score.Rank}/12");
+        aRankGold.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
-        var aRank9 = defaultManager.MakeNewAchievement(
+        var aRankDiamond = defaultManager.MakeNewAchievement(
             "Rank3Diamond",
             LangLocalizer.Loc("skin.achieverank", LangLocalizer.Loc("common.rank.diamond")),
             () => score.Rank >= 18,
             "Default");
-        achievements.Add(aRank9);
-        connectWithSkin("Rank3Diamond", aRank9);
+        achievements.Add(aRankDiamond);
+        connectWithSkin("Rank3Diamond", aRankDiamond);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank9.TryAchieving();
+            aRankDiamond.TryAchieving();
         });
-        aRank9.RegisterRatioFunc(() => score.Rank / 18f);
-        aRank9.RegisterRatioTextFunc(() => $"{score.Rank}/18");
-        aRank9.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankDiamond.RegisterRatioFunc(() => score.Rank / 18f);
+        aRankDiamond.RegisterRatioTextFunc(() => $"{score.Rank}/18");
+        aRankDiamond.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aRank8 = defaultManager.MakeNewAchievement(
+        var aRankExpert = defaultManager.MakeNewAchievement(
             "Rank4Expert",
             LangLocalizer.Loc("skin.achieverank", LangLocalizer.Loc("common.rank.expert")),
             () => score.Rank >= 24,
             "Default");
-        achievements.Add(aRank8);
-        connectWithSkin("Rank4Expert", aRank8);
+        achievements.Add(aRankExpert);
+        connectWithSkin("Rank4Expert", aRankExpert);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank8.TryAchieving();
+            aRankExpert.TryAchieving();
         });
-        aRank8.RegisterRatioFunc(() => score.Rank / 24f);
-        aRank8.RegisterRatioTextFunc(() => $"{score.Rank}/24");
-        aRank8.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankExpert.RegisterRatioFunc(() => score.Rank / 24f);
+        aRankExpert.RegisterRatioTextFunc(() => $"{score.Rank}/24");
+        aRankExpert.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aRank7 = defaultManager.MakeNewAchievement(
+        var aRankMaster = defaultManager.MakeNewAchievement(
             "Rank5Master",
             LangLocalizer.Loc("skin.achieverank", LangLocalizer.Loc("common.rank.master")),
             () => score.Rank >= 30,
             "Default");
-        achievements.Add(aRank7);
-        connectWithSkin("Rank5Master", aRank7);
+        achievements.Add(aRankMaster);
+        connectWithSkin("Rank5Master", aRankMaster);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank7.TryAchieving();
+            aRankMaster.TryAchieving();
         });
-        aRank7.RegisterRatioFunc(() => score.Rank / 30f);
-        aRank7.RegisterRatioTextFunc(() => $"{score.Rank}/30");
-        aRank7.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankMaster.RegisterRatioFunc(() => score.Rank / 30f);
+        aRankMaster.RegisterRatioTextFunc(() => $"{score.Rank}/30");
+        aRankMaster.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aRank6 = defaultManager.MakeNewAchievement(
+        var aRankLegend = defaultManager.MakeNewAchievement(
             "Rank6Legend",
             LangLocalizer.Loc("skin.achieveranksub", LangLocalizer.Loc("common.rank.mythic"), "10"),
             () => score.Rank >= 45,
             "Default");
-        achievements.Add(aRank6);
-        connectWithSkin("Rank6Legend", aRank6);
+        achievements.Add(aRankLegend);
+        connectWithSkin("Rank6Legend", aRankLegend);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank6.TryAchieving();
+            aRankLegend.TryAchieving();
         });
-        aRank6.RegisterRatioFunc(() => score.Rank / 45f);
-        aRank6.RegisterRatioTextFunc(() => $"{score.Rank}/45");
-        aRank6.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankLegend.RegisterRatioFunc(() => score.Rank / 45f);
+        aRankLegend.RegisterRatioTextFunc(() => $"{score.Rank}/45");
+        aRankLegend.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
-        var aRank6_3 = defaultManager.MakeNewAchievement(
+        var aRankLegend2 = defaultManager.MakeNewAchievement(
             "Rank6Legend2",
             LangLocalizer.Loc("skin.achieveranksub", LangLocalizer.Loc("common.rank.mythic"), "20"),
             () => score.Rank >= 55,
             "Default");
-        achievements.Add(aRank6_3);
-        connectWithSkin("Rank6Legend2", aRank6_3);
+        achievements.Add(aRankLegend2);
+        connectWithSkin("Rank6Legend2", aRankLegend2);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank6_3.TryAchieving();
+            aRankLegend2.TryAchieving();
         });
-        aRank6_3.RegisterRatioFunc(() => score.Rank / 55f);
-        aRank6_3.RegisterRatioTextFunc(() => $"{score.Rank}/55");
-        aRank6_3.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankLegend2.RegisterRatioFunc(() => score.Rank / 55f);
+        aRankLegend2.RegisterRatioTextFunc(() => $"{score.Rank}/55");
+        aRankLegend2.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
-        var aRank6_2 = defaultManager.MakeNewAchievement(
+        var aRankLegend3 = defaultManager.MakeNewAchievement(
             "Rank6Legend3",
             LangLocalizer.Loc("skin.achieveranksub", LangLocalizer.Loc("common.rank.mythic"), "50"),
             () => score.Rank >= 85,
             "Default");
-        achievements.Add(aRank6_2);
-        connectWithSkin("Rank6Legend3", aRank6_2);
+        achievements.Add(aRankLegend3);
+        connectWithSkin("Rank6Legend3", aRankLegend3);
         score.OnUpdateRank.Subscribe(a =>
         { 
-            aRank6_2.TryAchieving();
+            aRankLegend3.TryAchieving();
         });
-        aRank6_2.RegisterRatioFunc(() => score.Rank / 85f);
-        aRank6_2.RegisterRatioTextFunc(() => $"{score.Rank}/85");
-        aRank6_2.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aRankLegend3.RegisterRatioFunc(() => score.Rank / 85f);
+        aRankLegend3.RegisterRatioTextFunc(() => $"{score.Rank}/85");
+        aRankLegend3.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
         
         var run100m = defaultManager.MakeNewAchievement(
             "run100m",
@@ -482,37 +482,37 @@ public class SnowballAchievement : SingletonMonoBehaviour<SnowballAchievement>
         run10km.RegisterRatioTextFunc(() => $"{score.TotalRunLength:0.0}/10000");
         run10km.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aSnowballx5 = defaultManager.MakeNewAchievement(
+        var aSnowballx3 = defaultManager.MakeNewAchievement(
             "x2Snowball",
             LangLocalizer.Loc("skin.snowballNtimesbigger",3.ToString()),
             () => score.MaxSnowballSizeRate >= 3,
             "Default");
-        achievements.Add(aSnowballx5);
-        connectWithSkin("x2Snowball", aSnowballx5);
+        achievements.Add(aSnowballx3);
+        connectWithSkin("x2Snowball", aSnowballx3);
         score.OnUpdateMaxSnowballSizeRate.Subscribe(a =>
         { 
-            aSnowballx5.TryAchieving();
+            aSnowballx3.TryAchieving();
         });
-        aSnowballx5.RegisterRatioFunc(() => score.MaxSnowballSizeRate / 3f);
+        aSnowballx3.RegisterRatioFunc(() => score.MaxSnowballSizeRate / 3f);
         // The value is floored to one decimal before formatting, so it never rounds up. For
         // example, 2.97 shows "Best 2.9" instead of "Best 3.0".
-        aSnowballx5.RegisterRatioTextFunc(()=> $"Best {Mathf.Floor(score.MaxSnowballSizeRate * 10f) * 0.1f:0.0}");
-        aSnowballx5.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aSnowballx3.RegisterRatioTextFunc(()=> $"Best {Mathf.Floor(score.MaxSnowballSizeRate * 10f) * 0.1f:0.0}");
+        aSnowballx3.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
-        var aSnowballx4 = defaultManager.MakeNewAchievement(
+        var aSnowballx6 = defaultManager.MakeNewAchievement(
             "x4Snowball",
             LangLocalizer.Loc("skin.snowballNtimesbigger", 6.ToString()), 
             () => score.MaxSnowballSizeRate >= 6,
             "Default");
-        achievements.Add(aSnowballx4);
-        connectWithSkin("x4Snowball", aSnowballx4);
+        achievements.Add(aSnowballx6);
+        connectWithSkin("x4Snowball", aSnowballx6);
         score.OnUpdateMaxSnowballSizeRate.Subscribe(a =>
         { 
-            aSnowballx4.TryAchieving();
+            aSnowballx6.TryAchieving();
         });
-        aSnowballx4.RegisterRatioFunc(() => score.MaxSnowballSizeRate / 6f);
-        aSnowballx4.RegisterRatioTextFunc(()=> $"Best {Mathf.Floor(score.MaxSnowballSizeRate * 10f) * 0.1f:0.0}");
-        aSnowballx4.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
+        aSnowballx6.RegisterRatioFunc(() => score.MaxSnowballSizeRate / 6f);
+        aSnowballx6.RegisterRatioTextFunc(()=> $"Best {Mathf.Floor(score.MaxSnowballSizeRate * 10f) * 0.1f:0.0}");
+        aSnowballx6.AddListenerOnAchieved(a => ActivePopup.Instance.OpenAchievePopup(a));
 
         var tournament = defaultManager.MakeNewAchievement(
             "tournament1_santa",
