@@ -136,7 +136,7 @@ public class IngamePraisePopup : MonoBehaviour
         obj.gameObject.SetActive(true);
         // Starts 42 units right of the current spot (300 × 0.14) and springs back to the resting
         // x.
-        obj.localPosition += Vector3.right * (float)offset * 0.14f;
+        obj.localPosition += Vector3.right * offset * 0.14f;
         obj.DOLocalMoveX(defPos.x, 1f).SetEase(Ease.OutElastic);
     }
     private void DeactiveUiWithAnimation(Transform obj)

@@ -14,7 +14,7 @@ public class PreciseLocale
     {
       if (PreciseLocale._platform == null)
       {
-        PreciseLocale._platform = (PlatformBridge) new PreciseLocale.EditorBridge();
+        PreciseLocale._platform = new PreciseLocale.EditorBridge();
       }
       return PreciseLocale._platform;
     }

@@ -58,19 +58,19 @@ public class StatisticsUI : MonoBehaviour
             return string.Format("{0} {1}",
              RankIcons.Instance.LocalizedRankName(ScoreManager.Instance.Rank), RankIcons.Instance.partialRankFromRank(ScoreManager.Instance.Rank));
 
-        }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.playcount", () => { return ScoreManager.Instance.PlayCount.ToString(); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.bestorder", () => { return ScoreManager.Instance.BestOrder.ToString(); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.victory", () => { return ScoreManager.Instance.TopCount.ToString(); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.exp", () => { return ScoreManager.Instance.Exp.ToString(); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.totalkill", () => { return ScoreManager.Instance.TotalKillCount.ToString(); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.killperone", () => { return ScoreManager.Instance.MaxKillPer1Game.ToString(); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
+        }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.playcount", () => { return ScoreManager.Instance.PlayCount.ToString(); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.bestorder", () => { return ScoreManager.Instance.BestOrder.ToString(); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.victory", () => { return ScoreManager.Instance.TopCount.ToString(); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.exp", () => { return ScoreManager.Instance.Exp.ToString(); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.totalkill", () => { return ScoreManager.Instance.TotalKillCount.ToString(); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.killperone", () => { return ScoreManager.Instance.MaxKillPer1Game.ToString(); }, Instantiate(elementPrefab, elementBase)));
         // One decimal with an x prefix, so a rate of 1.25 shows as "x1.3".
-        elements.Add(new elementData("statistics.maxballsize", () => { return "x" + ScoreManager.Instance.MaxSnowballSizeRate.ToString("0.0"); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
+        elements.Add(new elementData("statistics.maxballsize", () => { return "x" + ScoreManager.Instance.MaxSnowballSizeRate.ToString("0.0"); }, Instantiate(elementPrefab, elementBase)));
         // The "m" in the format is a literal suffix, so 12.34 shows as "12.3m".
-        elements.Add(new elementData("statistics.totalrunlength", () => { return ScoreManager.Instance.TotalRunLength.ToString("0.0m"); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.maxblowdistance", () => { return ScoreManager.Instance.MaxBlowDistance.ToString("0.0m"); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
-        elements.Add(new elementData("statistics.totalblowdistance", () => { return ScoreManager.Instance.TotalBlowDistance.ToString("0.0m"); }, Instantiate(elementPrefab, elementBase) as StatisticsElement));
+        elements.Add(new elementData("statistics.totalrunlength", () => { return ScoreManager.Instance.TotalRunLength.ToString("0.0m"); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.maxblowdistance", () => { return ScoreManager.Instance.MaxBlowDistance.ToString("0.0m"); }, Instantiate(elementPrefab, elementBase)));
+        elements.Add(new elementData("statistics.totalblowdistance", () => { return ScoreManager.Instance.TotalBlowDistance.ToString("0.0m"); }, Instantiate(elementPrefab, elementBase)));
 
         // Fills the rows once at startup so they hold values before the panel is first opened.
         UpdateStatus();
