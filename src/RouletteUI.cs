@@ -203,8 +203,7 @@ public class RouletteUI : MonoBehaviour
 
         // 後半はランダムで抽せれた報酬の分割線を決定する計算
         float targetAngle = UnityEngine.Random.Range(12, 18) * 360 + Mathf.Lerp(pos, pos + angleLength, UnityEngine.Random.value * 0.8f + 0.1f);
-        Vector3 prev = rouletteRotaterBase.localRotation.eulerAngles;
-        float angle = prev.z;
+        float angle = rouletteRotaterBase.localRotation.eulerAngles.z;
 
         // The first tween accelerates to 40% of the target over 1.4 s; the second starts after
         // that delay and eases out to the target over 7 s, sharing angle.
@@ -254,8 +253,7 @@ public class RouletteUI : MonoBehaviour
         RewardViewIcon.gameObject.SetActive(false);
         
         // A space is added only when there is subText, giving "subText text" or just "text".
-        string subText = LangLocalizer.Loc(reward.subText) + (!string.IsNullOrEmpty(reward.subText) ? " " : string.Empty) + LangLocalizer.Loc(reward.text);
-        RewardViewName.text = subText;
+        RewardViewName.text = LangLocalizer.Loc(reward.subText) + (!string.IsNullOrEmpty(reward.subText) ? " " : string.Empty) + LangLocalizer.Loc(reward.text);
         RewardViewBase.gameObject.SetActive(true);
         RewardViewBase.localScale = Vector3.one * 0.5f;
         RewardViewBase.DOScale(1f, 1.2f)

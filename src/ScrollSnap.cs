@@ -95,10 +95,9 @@ public class ScrollSnap : ScrollRect
 		int hIndex = -1, vIndex = -1;
 		if (horizontal && horizontalPages > 0)
 		{
-			float temp = normalizedPosition.x / hPerPage;
 			// Velocity leans the choice toward the fling direction. At -1000 px/s, the index
 			// shifts forward by 0.7 before rounding.
-			hIndex = Mathf.RoundToInt(temp - velocity.x * 0.0007f);
+			hIndex = Mathf.RoundToInt(normalizedPosition.x / hPerPage - velocity.x * 0.0007f);
 			hIndex = this.hIndex = Mathf.Clamp(hIndex, 0, horizontalPages - 1);
 		}
 		if (vertical && verticalPages > 0)

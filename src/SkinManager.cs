@@ -102,8 +102,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager>
             s = skin.Obj as SkinData;
 
         }
-        var model = Instantiate(s.SkinPrefab);
-        return model;
+        return Instantiate(s.SkinPrefab);
     }
 
     /// <summary>
@@ -115,8 +114,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager>
     {
         // Wraps out-of-range indexes, e.g. index 7 with 5 colours gives colour 2; a negative index
         // stays negative and throws, as does an empty Colors array.
-        int colorIndex = idx % Colors.Length;
-        return Colors[colorIndex];
+        return Colors[idx % Colors.Length];
     }
 
     public Color GetSelectedColor(Color defColor)
