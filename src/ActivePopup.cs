@@ -66,14 +66,14 @@ public class ActivePopup : SingletonMonoBehaviour<ActivePopup>
                 skin.transform.localScale = Vector3.one * 80f;
                 skin.gameObject.SetActive(true);
 
-                int right = 300;
+                int offset = 300;
                 // Starts 300 * 0.14 = 42 units left of where the last slide ended, then springs to
                 // defPos.x over 1.2 s.
-                transform.localPosition += Vector3.left * right * 0.14f;
+                transform.localPosition += Vector3.left * offset * 0.14f;
                 transform.DOLocalMoveX(defPos.x, 1.2f).SetEase(Ease.OutElastic);
                 // The exit ends 3.5 + 0.6 = 4.1 s after the start, matching the wait, so the next
                 // skin starts from defPos.x - 300.
-                transform.DOLocalMoveX(defPos.x - right, 0.6f).SetEase(Ease.InBack).SetDelay(3.5f);
+                transform.DOLocalMoveX(defPos.x - offset, 0.6f).SetEase(Ease.InBack).SetDelay(3.5f);
 
                 yield return waiter;
 

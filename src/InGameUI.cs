@@ -21,7 +21,7 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
 
     [SerializeField] private IngamePraisePopup praisePopup;
 
-    private List<NameAnchor> enemyNameList = new List<NameAnchor>();
+    private List<NameAnchor> nameAnchorList = new List<NameAnchor>();
     private List<DirectionGuide> dirGuideList = new List<DirectionGuide>();
 
     private Vector3 scaleupTextDefPos;
@@ -48,12 +48,12 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
                 int c = 0;
                 // Slot 0 of the name list is the local player; enemies follow, so arrow index is
                 // name index minus one.
-                enemyNameList[c].Camera = Camera;
-                enemyNameList[c++].SetPlayer(player);
+                nameAnchorList[c].Camera = Camera;
+                nameAnchorList[c++].SetPlayer(player);
 
                 foreach (var p in SingletonMonoBehaviour<GameRuleController>.Instance.ActiveEnemies)
                 {
-                    enemyNameList[c].SetPlayer(p);
+                    nameAnchorList[c].SetPlayer(p);
                     dirGuideList[c - 1].Init(p, Random.ColorHSV());
                     c++;
                 }
@@ -81,7 +81,7 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
             var name = Instantiate(nameAnchorPrefab, transform);
             name.transform.SetAsFirstSibling();
             name.Camera = Camera;
-            enemyNameList.Add(name);
+            nameAnchorList.Add(name);
         }
 
         for (int i = 0; i < SingletonMonoBehaviour<GameRuleController>.Instance.PlayerNum - 1; ++i)
@@ -108,7 +108,7 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
             praisePopup.ActiveDefeatedPopup(enemy);
         };
 
-        player.OnBlowingOtherPlayer += (distance, d, enemy) =>
+        player.OnBlowingOtherPlayer += (distance, diff, enemy) =>
         {
             praisePopup.ActiveBlowingPopup(enemy, distance);
         };

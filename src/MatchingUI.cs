@@ -79,9 +79,9 @@ public class MatchingUI : MonoBehaviour
             });
     }
 
-    void InitUI(int enemyNum)
+    void InitUI(int playerNum)
     {
-        for (int i = 0; i < enemyNum; i++)
+        for (int i = 0; i < playerNum; i++)
         {
             var ui = Instantiate(matchingPlayerObj, matchingPlayersBase);
             var text = Instantiate(joinedPlayerNameText, joinedPlayerNameBase);
