@@ -62,7 +62,7 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
 
         // Progress is measured inside the current rank only. For example, with prevReq 100, req
         // 300 and currentExp 150, this gives exp 50 of 200 and a fill of 0.25.
-        float prog = (float)exp / (float)(req - prevReq);
+        float prog = (float)exp / (req - prevReq);
         nowExpText.text = exp.ToString();
         requreExpText.text = (req - prevReq).ToString();
         gauge.fillAmount = prog;

@@ -189,7 +189,7 @@ public class ResultUI : MonoBehaviour
             foreach (var order in orderListBase.GetComponentsInChildren<Order>(true))
             {
                 order.SetOrder(j + 1, orderColor[Mathf.Min(j, 3)]);
-                j = (j + 1);
+                j++;
             }
         });
         // 言語-ここまで----

@@ -328,7 +328,7 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
       vipTitle.text = LangLocalizer.Loc("vip.title");
       vipTitle2.text = LangLocalizer.Loc("vip.title");
       // The skin text is formatted with the number 3.
-      vipText1.text = LangLocalizer.Loc("vip.skin", (3).ToString());
+      vipText1.text = LangLocalizer.Loc("vip.skin", 3.ToString());
       vipText2.text = LangLocalizer.Loc("vip.ads");
       vipText3.text = LangLocalizer.Loc("vip.login");
       vipDesc.text = LangLocalizer.Loc("vip.description");
