@@ -257,10 +257,10 @@ public class BallHolderController : MonoBehaviour
     }
 
 	/// <summary>
-	/// プレイヤーがスノーボールを発射可能な状態かどうかを判定する.
+	/// プレイヤーのスノーボールが発射するには小さすぎる（または無い）かどうかを判定する.
 	/// </summary>
 	/// <returns>判定結果.</returns>
-	public bool CanShoot()
+	public bool IsBallTooSmallToShoot()
 	{
 		var size = heldBall?.Size;
 		// True while the held ball is smaller than 0.6 or there is none; Shoot fires only when
@@ -273,7 +273,7 @@ public class BallHolderController : MonoBehaviour
     /// </summary>
     public void Shoot()
     {
-		if (!CanShoot())
+		if (!IsBallTooSmallToShoot())
 		{
 			ShootSnowBall();
 			MakeSnowBall();
