@@ -110,9 +110,9 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
         spawnPoints = shuffledSpawnPoints = spawnPoints.OrderBy(_ => Guid.NewGuid()).ToArray();
     }
 
-    void SetEnemies(int playerNum)
+    void SetEnemies(int enemyCount)
     {
-        for (int i = 0; i < playerNum; ++i)
+        for (int i = 0; i < enemyCount; ++i)
         {
             CreateEnemy(i);
         }
