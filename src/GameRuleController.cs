@@ -107,7 +107,7 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
         Transform[] spawnPoints = SingletonMonoBehaviour<FieldManager>.Instance.currentField.SpawnPoints;
         // Random order via a fresh Guid per key; index 0 is reserved for the human player through
         // SpawnPointForPlayer.
-        spawnPoints = shuffledSpawnPoints = spawnPoints.OrderBy(_ => Guid.NewGuid()).ToArray();
+        shuffledSpawnPoints = spawnPoints.OrderBy(_ => Guid.NewGuid()).ToArray();
     }
 
     void SetEnemies(int enemyCount)

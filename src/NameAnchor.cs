@@ -53,8 +53,7 @@ public class NameAnchor : MonoBehaviour
             return;
         }
 
-        Vector3 pos = transform.position;
-        pos = RectTransformUtility.WorldToScreenPoint(Camera, Target.position);
+        Vector3 pos = RectTransformUtility.WorldToScreenPoint(Camera, Target.position);
         // The offset grows with the target's scale: a y scale of 1.5 lifts the tag 120 pixels.
         pos.y += 80 * Target.localScale.y;
         this.transform.position = pos;
