@@ -17,7 +17,6 @@ namespace HyperCasual.Analytics
         public int MainParamIndex { get; set; } = 0;
         public EventKey(string eventName)
         {
-            EventName = eventName;
             //ダミーで空の配列を作っておく
             this.ParameterNames = new string[0];
             this.ParameterTypes = new Type[0];
@@ -40,7 +39,6 @@ namespace HyperCasual.Analytics
 
         public EventKey(string eventName, string paramName)
         {
-            EventName = eventName;
             // The parameter name array is built before cleaning, then each entry is cleaned in
             // place.
             this.ParameterNames = new string[] { paramName };
@@ -68,7 +66,6 @@ namespace HyperCasual.Analytics
 
         public EventKey(string eventName, string paramName1, string paramName2)
         {
-            EventName = eventName;
             this.ParameterNames = new string[] { paramName1, paramName2 };
             this.ParameterTypes = new Type[] { typeof(T), typeof(T2) };
 
@@ -94,7 +91,6 @@ namespace HyperCasual.Analytics
 
         public EventKey(string eventName, string paramName1, string paramName2, string paramName3)
         {
-            EventName = eventName;
             this.ParameterNames = new string[] { paramName1, paramName2, paramName3 };
             this.ParameterTypes = new Type[] { typeof(T), typeof(T2), typeof(T3) };
 
@@ -120,7 +116,6 @@ namespace HyperCasual.Analytics
 
         public EventKey(string eventName, string paramName1, string paramName2, string paramName3, string paramName4)
         {
-            EventName = eventName;
             this.ParameterNames = new string[] { paramName1, paramName2, paramName3, paramName4 };
             this.ParameterTypes = new Type[] { typeof(T), typeof(T2), typeof(T3), typeof(T4) };
 
