@@ -53,8 +53,7 @@ namespace HyperCasual.Analytics
 
 			for (int i = 0; i < othetValidChars.Length; i++)
 			{
-				char c = othetValidChars[i];
-				validChars.Add(c);
+				validChars.Add(othetValidChars[i]);
 			}
 		}
 

@@ -64,8 +64,7 @@ namespace HyperCasual.Consent
                 {
                     // The dialog is created on first use only and reused afterwards, so listeners
                     // added to its buttons stay attached to that one instance.
-                    GameObject obj = Instantiate(consentDialogPrefab);
-                    dialog = obj.GetComponent<ConsentDialog>();
+                    dialog = Instantiate(consentDialogPrefab).GetComponent<ConsentDialog>();
                 }
                 return dialog;
             }

@@ -13,7 +13,7 @@ namespace HyperCasual.Runner
         static void StartConsent()
         {
             // The first read of the instance runs ConsentManager.Init, which asks when it has to.
-            ConsentManager consentManager = SettingsObject<ConsentManager>.Instance;
+            _ = SettingsObject<ConsentManager>.Instance;
         }
     }
 }

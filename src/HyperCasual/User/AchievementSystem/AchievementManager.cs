@@ -77,8 +77,7 @@ namespace HyperCasual.User.AchievementSystem
 
 		public static void ResetAllAchievement(string key = defaultKvsKey)
 		{
-			var store = KeyValueStore.Get("__HyperCommonAchievement." + key);
-			store.RemoveAll();
+			KeyValueStore.Get("__HyperCommonAchievement." + key).RemoveAll();
 		}
 
 		/// <summary>

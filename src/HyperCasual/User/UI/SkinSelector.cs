@@ -170,8 +170,7 @@ namespace HyperCasual.User.UI
 			    {
 				    // Example: index 2 of 5 skins gives 2 / 4 = 0.5.
 				    float normalizedPosition = (float)group.Skins.IndexOf(selectedSkin) / (group.Skins.Count - 1);
-				    Vector2 position = scroll.horizontal ? new Vector2(normalizedPosition, 0) : new Vector2(0, 1 - normalizedPosition);
-				    scroll.normalizedPosition = position;
+				    scroll.normalizedPosition = scroll.horizontal ? new Vector2(normalizedPosition, 0) : new Vector2(0, 1 - normalizedPosition);
 			    }
 
 			    if (skinsGauge != null)
