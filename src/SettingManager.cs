@@ -321,7 +321,6 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager>
         // Hands the language chosen on the settings screen to the localizer; the first call, made
         // during Awake with the stored or device language, is skipped.
         RPLanguageSetting.Subscribe(lang => { if (!isInInit) LangLocalizer.SetLangByUser((SystemLanguage)lang); PlayerPrefs.Save(); });
-        isExistChanges = true;
         // Cleared after the subscribers' initial calls have set it, so startup itself does not
         // count as a user change.
         isExistChanges = false;
