@@ -174,7 +174,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager>
         }
         // Places a copy of the model under the viewer, so the model passed in remains separate
         // from the displayed one.
-        var skin = Instantiate(model, TitleSkinViewer, false);
+        Instantiate(model, TitleSkinViewer, false);
 
         // Y grows back more slowly with an elastic bounce than X and Z, giving a springy pop-in.
         TitleSkinViewer.transform.DOScaleY(1, 1.3f).SetEase(Ease.OutElastic);
