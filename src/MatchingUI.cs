@@ -35,7 +35,7 @@ public class MatchingUI : MonoBehaviour
         });
 
         // Slots are created once and sized by PlayerNum. The player plus the active enemies must
-        // fit, or AddEnemy indexes past the lists.
+        // fit, or AddPlayer indexes past the lists.
         InitUI(GameRuleController.Instance.PlayerNum);
 
         StateManager.Matching.OnStart
@@ -63,10 +63,10 @@ public class MatchingUI : MonoBehaviour
                     return;
                 }
                 // The player always takes slot 0, and enemies follow in list order.
-                AddEnemy(Player, true);
+                AddPlayer(Player, true);
                 foreach (BallHolderController enemy in GameRuleController.Instance.ActiveEnemies)
                 {
-                    AddEnemy(enemy);
+                    AddPlayer(enemy);
                 }
 
                 StartCoroutine(StartMatchingAnimation());
@@ -92,25 +92,25 @@ public class MatchingUI : MonoBehaviour
         }
     }
 
-    void AddEnemy(BallHolderController enemy, bool isPlayer = false)
+    void AddPlayer(BallHolderController player, bool isPlayer = false)
     {
         Transform matchingUI = matchingPlayerUIs[joinedIndex];
 
         matchingUI.GetComponentInChildren<Image>(true).sprite
-            = RankIcons.Instance.GetImageFromIdx(enemy.Rank);
+            = RankIcons.Instance.GetImageFromIdx(player.Rank);
 
         // Because worldPositionStays is false, the values below are relative to the card.
-        enemy.transform.SetParent(matchingUI.transform, false);
-        enemy.transform.localPosition = new Vector3(0, 60, -50);
+        player.transform.SetParent(matchingUI.transform, false);
+        player.transform.localPosition = new Vector3(0, 60, -50);
         // The player and the enemies are turned to mirror each other.
-        enemy.transform.localRotation = isPlayer ? Quaternion.Euler(10, 150, -5) : Quaternion.Euler(10, -150, 5);
-        enemy.transform.localScale = Vector3.one * 40;
-        enemy.gameObject.SetActive(true);
+        player.transform.localRotation = isPlayer ? Quaternion.Euler(10, 150, -5) : Quaternion.Euler(10, -150, 5);
+        player.transform.localScale = Vector3.one * 40;
+        player.gameObject.SetActive(true);
 
         // The card stays flattened until its reveal tween sets its scale.
         matchingUI.localScale = new Vector3(1, 0.001f, 0.001f);
 
-        joinedPlayerNames[joinedIndex].text = LangLocalizer.Loc("matching.joined", enemy.PlayerName);
+        joinedPlayerNames[joinedIndex].text = LangLocalizer.Loc("matching.joined", player.PlayerName);
         joinedPlayerNames[joinedIndex].gameObject.SetActive(false);
 
         joinedIndex++;
