@@ -25,7 +25,7 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
     /// Holds the new rank, with 0 meaning nothing is pending. Because of this, a rank-up to rank 0
     /// can never be shown.
     /// </summary>
-    int rankUpFlag;
+    int pendingRank;
     Vector3 iconDefPos;
 
     void Start()
@@ -49,24 +49,24 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
         });
 
         ScoreManager.Instance.OnUpdateRank.Subscribe(SetRankUpView);
-        rankUpFlag = 0;
+        pendingRank = 0;
     }
 
     public void SetRankUpView(int nextRank)
     {
-        rankUpFlag = nextRank;
+        pendingRank = nextRank;
     }
 
     public bool ShouldOpen(){
-        return rankUpFlag > 0;
+        return pendingRank > 0;
     }
 
     public void Open(){
         this.gameObject.SetActive(true);
-        StartCoroutine(RankUpAnimation(rankUpFlag));
+        StartCoroutine(RankUpAnimation(pendingRank));
         // Cleared after the coroutine is started with the value, so the popup plays once per
         // rank-up.
-        rankUpFlag = 0;
+        pendingRank = 0;
     }
 
     string MakeRankName(int rank)
