@@ -35,7 +35,7 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
   /// Winning round 5 moves currentRound to 6.
   /// </summary>
   public bool isVictoryTournament => currentRound > RoundCount;
-  public bool isStillGetReward { get; private set; }
+  public bool isRewardClaimed { get; private set; }
 
   [SerializeField] public SkinData[] SpecialRewards = default;
 
@@ -52,7 +52,7 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
     currentRound = store.Get<int>(Keys.current);
     isFinished = store.Get<bool>(Keys.isFinished);
     isBattling = store.Get<bool>(Keys.isBattling);
-    isStillGetReward = store.Get<bool>(Keys.isStillGetReward);
+    isRewardClaimed = store.Get<bool>(Keys.isStillGetReward);
     specialRewardClearedIndex = store.Get<int>(Keys.specialRewardIdx);
 
     // A battle still flagged from the last run means the app closed mid-battle. That tournament is
@@ -108,7 +108,7 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
   public void Refresh()
   {
     isFinished = false;
-    isStillGetReward = false;
+    isRewardClaimed = false;
     currentRound = 1;
     SaveSetting();
   }
@@ -168,7 +168,7 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
   /// </summary>
   public void GetReward()
   {
-    isStillGetReward = true;
+    isRewardClaimed = true;
     if (specialRewardClearedIndex < SpecialRewardCount)
     {
       specialRewardClearedIndex++;
@@ -191,7 +191,7 @@ public class TournamentManager : SingletonMonoBehaviour<TournamentManager>
     store.Set(Keys.isFinished, isFinished);
     store.Set(Keys.isBattling, isBattling);
     store.Set(Keys.specialRewardIdx, specialRewardClearedIndex);
-    store.Set(Keys.isStillGetReward, isStillGetReward);
+    store.Set(Keys.isStillGetReward, isRewardClaimed);
     store.Save();
     store.AutoSave = true;
   }
