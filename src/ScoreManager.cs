@@ -208,9 +208,9 @@ public class ScoreManager : HyperCasual.SingletonMonoBehaviour<ScoreManager>
             }
             AddPlayerToOrder(player);
         };
-        GameRuleController.Instance.OnWonPlayer += (BallHolderController enemy) =>
+        GameRuleController.Instance.OnWonPlayer += (BallHolderController winner) =>
         {
-            AddPlayerToOrder(enemy);
+            AddPlayerToOrder(winner);
         };
         // 統計情報を記録
         this.player.OnKillPlayer += (int score, BallHolderController target) =>
