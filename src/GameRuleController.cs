@@ -84,8 +84,8 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
 
     void InitGame()
     {
-        bool isFirstPlaying = SingletonMonoBehaviour<SettingManager>.Instance.EnableSmallNumberAtFirst;
-        if (isFirstPlaying)
+        bool enableSmallNumberAtFirst = SingletonMonoBehaviour<SettingManager>.Instance.EnableSmallNumberAtFirst;
+        if (enableSmallNumberAtFirst)
         {
             int playCount = SingletonMonoBehaviour<ScoreManager>.Instance.PlayCount;
             // The first-play count grows by one per finished play, then is clamped to
