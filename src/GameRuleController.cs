@@ -156,12 +156,12 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
             // Up to 2 units of horizontal jitter keeps enemies that share a wrapped spawn point
             // from overlapping exactly.
             Vector2 rand = UnityEngine.Random.insideUnitCircle * 2f;
-            var playerPos = spawnPoints[enemiesspawnplaceCount++ % spawnPoints.Length].position + new Vector3(rand.x, 0, rand.y);
-            playerPos.y = 0;
+            var enemyPos = spawnPoints[enemiesspawnplaceCount++ % spawnPoints.Length].position + new Vector3(rand.x, 0, rand.y);
+            enemyPos.y = 0;
             enemy.gameObject.SetActive(true);
             enemy.transform.SetParent(transform);
             enemy.initAttitude();
-            enemy.transform.position = playerPos;
+            enemy.transform.position = enemyPos;
             enemy.transform.rotation = Quaternion.Euler(0f, UnityEngine.Random.value * 360, 0f);
             enemy.GetComponent<Rigidbody>().useGravity = true;
             enemy.SetSnowBall();
