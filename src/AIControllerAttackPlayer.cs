@@ -49,21 +49,21 @@ public class AIControllerAttackPlayer : AIControllerRandomWalk
         // not shoot.
         if (this.character.heldBall.Size < UnityEngine.Random.Range(1.5f, 2.5f)) return;
 
-        float score = 0;
+        float threshold = 0;
         // Threshold on facing versus player direction: 0.95 needs about 18° or less, while -0.7
         // fires at anything within about 134°.
         if (ScoreManager.Instance.currentPlayTime < 5 && SettingManager.Instance.EnableSontakuAI)
         {                
             // This is the opening of the game. For tutorial sontaku, the winner will actively hit the opponent.
-            score = -0.7f;
+            threshold = -0.7f;
         }
         else
         {
-            score = 0.95f;
+            threshold = 0.95f;
         }
             
         // prediction the appropriate time to shoot
-        if (Vector3.Dot((GameRuleController.Instance.Player.transform.position - input.transform.position).normalized, input.transform.forward) > score)
+        if (Vector3.Dot((GameRuleController.Instance.Player.transform.position - input.transform.position).normalized, input.transform.forward) > threshold)
         {
             character.Shoot();
         }
