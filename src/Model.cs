@@ -84,12 +84,12 @@ public class Model : MonoBehaviour
 
     void SetTrail()
     {
-        foreach (var pos in trailAnchors)
+        foreach (var anchor in trailAnchors)
         {
             TrailForPool trail = PoolManager.Instance.wheelTrailPool.Rent();
 
-            trail.transform.position = pos.position;
-            trail.Init(0, pos, PoolManager.Instance.wheelTrailPool);
+            trail.transform.position = anchor.position;
+            trail.Init(0, anchor, PoolManager.Instance.wheelTrailPool);
             // Here ?? applies to the whole product. With no controller the width is 1, and with x
             // scale 2 it is 0.1 * 2 = 0.2.
             trail.startWidth = trailWidth * controller?.transform.localScale.x ?? 1;
