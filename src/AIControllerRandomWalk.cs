@@ -69,7 +69,7 @@ public class AIControllerRandomWalk : AIController
 
         RaycastHit hitData;
 
-        bool bottomHit = Physics.Raycast(pos + direction * 3f, Vector3.down, out hitData, 1f, normalMask);
+        bool frontHit = Physics.Raycast(pos + direction * 3f, Vector3.down, out hitData, 1f, normalMask);
         bool leftHit = Physics.Raycast(pos - input.transform.right * 3f, Vector3.down, out hitData, 1f, normalMask);
         bool rightHit = Physics.Raycast(pos + input.transform.right * 3f, Vector3.down, out hitData, 1f, normalMask);
 
@@ -78,7 +78,7 @@ public class AIControllerRandomWalk : AIController
         Debug.DrawLine(pos + input.transform.right * 3f, pos + input.transform.right * 3f + Vector3.down, Color.red);
 
         // Find tarmac
-        if (bottomHit == false && leftHit == false && rightHit == false)
+        if (frontHit == false && leftHit == false && rightHit == false)
         {
             // No ground near: each forward miss lengthens the search by 0.16 and rotates 50° about
             // y; each hit shrinks it by 0.1, never below 4.
@@ -112,7 +112,7 @@ public class AIControllerRandomWalk : AIController
         }
 
         // Find taller drops
-        if (bottomHit == false)
+        if (frontHit == false)
         {
             // Ground ahead is missing: rotate 90° either way at random, resetting the timer so it
             // holds a full interval; the side check below may add 5°.
