@@ -216,7 +216,7 @@ public class BallHolderController : MonoBehaviour
 		if (other.gameObject.CompareTag("Player"))
 		{
 			//吹き飛ばす方向を算出（衝突方向を反転した移動ベクトル）
-			var awayDir = (transform.position - other.transform.position);
+			var awayDir = transform.position - other.transform.position;
 			// The push is the raw offset scaled by 100, so nearer overlaps push less than farther
 			// ones.
 			rigid.AddForce(awayDir * 100, ForceMode.Acceleration);
@@ -315,7 +315,7 @@ public class BallHolderController : MonoBehaviour
 		}
 
 		//プレイヤーの地上の有り無しに変化があった場合
-		if ((isOnGround) ^ isStanding && isOnGround)
+		if (isOnGround ^ isStanding && isOnGround)
 		{
 			//着地時
 			OnLanding?.Invoke();

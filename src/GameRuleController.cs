@@ -166,7 +166,7 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
             enemy.GetComponent<Rigidbody>().useGravity = true;
             enemy.SetSnowBall();
             // A single enemy starts roaming at once; with more, enemies start in Wait.
-            enemy.GetComponent<AIInputWrapper>().ChangeAI((enemyNum == 1 ? AIInputWrapper.AiType.RandomWalk : AIInputWrapper.AiType.Wait));
+            enemy.GetComponent<AIInputWrapper>().ChangeAI(enemyNum == 1 ? AIInputWrapper.AiType.RandomWalk : AIInputWrapper.AiType.Wait);
         }
     }
 

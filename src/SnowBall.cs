@@ -128,7 +128,7 @@ public class SnowBall : MonoBehaviour
         // Growth per unit distance falls as the ball gets bigger. For example, with SizeUpRatio 1,
         // Size 0.9 and a step of 0.28, Size becomes 0.9 + 0.28 / 1.0 = 1.18. The 0.1 keeps the
         // divisor above zero.
-        Size += (SizeUpRatio * distance / (Size + 0.1f));
+        Size += SizeUpRatio * distance / (Size + 0.1f);
         transform.localScale = new Vector3(Size, Size, Size);
     }
 
